@@ -1,0 +1,19 @@
+using Prism.Ioc;
+using Prism.Modularity;
+
+namespace ConnectionCenter
+{
+    public class ConnectionCenterModule : IModule
+    {
+        /// <summary>
+        /// Prism calls this before OnInitialized, so registrations made here are resolvable there.
+        /// </summary>
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+        }
+
+        public void OnInitialized(IContainerProvider containerProvider)
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Contracts.Contents;
+using Prism.Navigation.Regions;
+
+namespace Contracts.ContentServices.Import;
+public interface IDatenkarteViewModel : IViewModelFirst
+{
+    /// <summary>
+    /// Settable so the owner can supply a scoped region manager.
+    /// </summary>
+    IRegionManager ScopedRegionManager { get; set; }
+
+}

@@ -1,0 +1,14 @@
+using DomainClasses.Models;
+
+namespace Contracts.ContentServices.Receipts;
+
+/// <summary>
+/// Bezahlvorgang Beleg
+/// </summary>
+public interface IReceipt
+{
+    /// <summary>
+    /// extended is optional and false when left out.
+    /// </summary>
+    void Create(Data data, BelegeExtended belegeExtended, bool extended = false);
+}

@@ -1,0 +1,10 @@
+namespace Contracts.Services
+{
+    /// <summary>
+    /// Records a debug message together with its details.
+    /// </summary>
+    public interface IDebugServices
+    {
+        void SetDebug(string debugMessage, object messageDetails);
+    }
+}

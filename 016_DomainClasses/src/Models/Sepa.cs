@@ -1,0 +1,9 @@
+namespace DomainClasses.Models
+{
+    /// <summary>
+    /// Has no members yet.
+    /// </summary>
+    public class Sepa
+    {
+    }
+}
