@@ -17,7 +17,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using Prism.Navigation.Regions.Behaviors;
 using Contracts.Extensions;
 
 namespace SettingsModule.ViewModels

@@ -14,7 +14,7 @@ using DomainClasses.Models;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Logging;
-using Prism.Regions;
+using Prism.Navigation.Regions;
 
 namespace AuthenticationService.Services
 {

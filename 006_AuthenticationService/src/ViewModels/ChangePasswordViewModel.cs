@@ -11,7 +11,7 @@ using DomainClasses.Models;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Ioc;
-using Prism.Regions;
+using Prism.Navigation.Regions;
 
 namespace AuthenticationService.ViewModels
 {

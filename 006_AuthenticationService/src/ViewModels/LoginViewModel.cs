@@ -15,7 +15,7 @@ using Prism.Commands;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Logging;
-using Prism.Regions;
+using Prism.Navigation.Regions;
 
 
 

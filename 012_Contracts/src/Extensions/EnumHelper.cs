@@ -29,7 +29,7 @@ public static class EnumHelper
     /// <summary>
     /// Returns null when the member has no Description attribute.
     /// </summary>
-    public static string GetDescription(Enum source)
+    public static string GetDescription(this Enum source)
     {
         var attrib =
              GetEnumAttribute<DescriptionAttribute>(source);

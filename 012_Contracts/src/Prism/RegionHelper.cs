@@ -14,7 +14,7 @@ public static class RegionHelper
     /// Removes only the last view whose runtime type is exactly T. Subclasses of T do not match,
     /// and nothing happens when no view matches.
     /// </summary>
-    public static void RemoveViewFromRegion<T>(IRegion region)
+    public static void RemoveViewFromRegion<T>(this IRegion region)
     {
         object viewToRemove = null;
 
@@ -35,7 +35,7 @@ public static class RegionHelper
     /// Does nothing if an argument is null or empty or the region is not registered yet. A view
     /// that is already present is not added again.
     /// </summary>
-    public static void SafeAddViewToRegion(IRegionManager regionManager, string regionName, object view)
+    public static void SafeAddViewToRegion(this IRegionManager regionManager, string regionName, object view)
     {
         if (regionManager == null || string.IsNullOrEmpty(regionName) || view == null)
             return;

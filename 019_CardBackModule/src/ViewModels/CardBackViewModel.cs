@@ -18,7 +18,7 @@ using LiteDB;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Logging;
-using Prism.Regions;
+using Prism.Navigation.Regions;
 using System;
 using System.Data.SqlTypes;
 using System.Diagnostics;
