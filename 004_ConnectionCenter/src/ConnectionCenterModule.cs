@@ -1,3 +1,4 @@
+using Contracts.Services;
 using Prism.Ioc;
 using Prism.Modularity;
 
@@ -10,6 +11,7 @@ namespace ConnectionCenter
         /// </summary>
         public void RegisterTypes(IContainerRegistry containerRegistry)
         {
+            containerRegistry.RegisterSingleton<ITerminalService, TerminalService>();
         }
 
         public void OnInitialized(IContainerProvider containerProvider)

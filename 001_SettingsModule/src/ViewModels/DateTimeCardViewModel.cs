@@ -71,7 +71,7 @@ namespace SettingsModule.ViewModels
             //Problem: Tälerübergang beim Terminalcoder
             for (var i = 0; i < 2; i++)
             {
-                terminalService.WriteDatumKarte(ref datum, Zeit.Replace(" ", ""));
+                terminalService.WriteDatumKarte(in datum, Zeit.Replace(" ", ""));
             }
 
             // The completion message is shown whatever the writes did, because WriteDatumKarte

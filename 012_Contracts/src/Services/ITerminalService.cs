@@ -40,11 +40,11 @@ namespace Contracts.Services
         /// <summary>
         /// Fills every ref argument from the card; callers must pass variables already set.
         /// </summary>
-        void ReadInitKarte(ref bool isOnDataStore, ref string padLeft, ref string currentDgv, ref string appControllerCountryCode, ref string appControllerLicenseKey, ref string substring, ref string p6, ref string p7, ref string p8, ref string p9, ref bool isTuerleser, ref string p11, ref bool ladedaten);
+        void ReadInitKarte(ref bool isOnDataStore, ref string padLeft, ref string currentDgv, ref string appControllerCountryCode, ref string appControllerLicenseKey, ref string substring, ref string p6, ref string p7, ref string p8, ref string p9, ref bool isTuerleser, ref string p11, ref bool ladedaten, ref string mobilfunknummer);
         /// <summary>
         /// Async form of the init card writer with named tariff and pulse settings.
         /// </summary>
-        Task WriteInitKarte(bool isOnDataStore, string leserNr, string currentDgv, string appControllerCountryCode, string appControllerLicenseKey, string preis1, string min, string preis2, string preis3, string preis4, bool isTuerleser, string pulspausetakt, bool isLadedatenDelete);
+        Task WriteInitKarte(bool isOnDataStore, string leserNr, string currentDgv, string appControllerCountryCode, string appControllerLicenseKey, string preis1, string min, string preis2, string preis3, string preis4, bool isTuerleser, string pulspausetakt, bool isLadedatenDelete, string mobilfunknummer, int smsIndex);
         void WriteDatumKarte(in System.DateTime datum, string zeit);
         /// <summary>
         /// The caller passes the semaphore, so concurrent writes can share one lock.

@@ -119,7 +119,7 @@ namespace CardBackModule.ViewModels
             // Preset to "31 12 99" before the terminal overwrites it by ref.
             gueltigkeit = $"{31:00} {12:00} {99:00}";
             cent = 0;
-            var result = terminalService.GetCardData(ref cardNumber, ref funktion, ref pin, ref gueltigkeit, ref cent);
+            var result = terminalService.GetCardData(out cardNumber, out funktion, out pin, out gueltigkeit, out cent);
             return funktion;
         }
 
