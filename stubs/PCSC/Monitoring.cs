@@ -5,8 +5,8 @@ namespace PCSC.Monitoring
 {
     public interface IMonitorFactory { }
     public interface IDeviceMonitorFactory { }
-    public class MonitorFactory : IMonitorFactory { public static readonly IMonitorFactory Instance = new MonitorFactory(); }
-    public class DeviceMonitorFactory : IDeviceMonitorFactory { public static readonly IDeviceMonitorFactory Instance = new DeviceMonitorFactory(); }
+    public class MonitorFactory : IMonitorFactory { }
+    public class DeviceMonitorFactory : IDeviceMonitorFactory { }
 }
 
 namespace PCSC.Reactive

@@ -1,15 +1,14 @@
 // Stand-in for the PC/SC library (namespace PCSC): one virtual reader "ACS ACR122 0" holding one card.
 namespace PCSC
 {
-    public enum SCardScope { User, Terminal, System }
-    public enum SCardShareMode { Exclusive = 1, Shared = 2, Direct = 3 }
-    public enum SCardProtocol { Unset = 0, T0 = 1, T1 = 2, Raw = 4, Any = T0 | T1 }
+    public enum SCardScope { System }
+    public enum SCardShareMode { Shared }
+    public enum SCardProtocol { Any }
 
     public interface IContextFactory { ISCardContext Establish(SCardScope scope); }
 
     public class ContextFactory : IContextFactory
     {
-        public static readonly IContextFactory Instance = new ContextFactory();
         public ISCardContext Establish(SCardScope scope) => new SCardContext();
     }
 
@@ -21,7 +20,6 @@ namespace PCSC
 
     public interface ICardReader : IDisposable
     {
-        string ReaderName { get; }
         /// <summary>Sends an APDU; returns the number of bytes written to receiveBuffer (data + SW1 SW2).</summary>
         int Transmit(byte[] sendBuffer, byte[] receiveBuffer);
     }
@@ -35,12 +33,11 @@ namespace PCSC
     }
 
     /// <summary>The reader and its card: 64 blocks of 16 bytes, blank at start, shared by the process.</summary>
-    public class VirtualReader : ICardReader
+    class VirtualReader : ICardReader
     {
         public const string Name = "ACS ACR122 0";
         static readonly byte[] Memory = new byte[64 * 16];
         static readonly byte[] Uid = [0x04, 0x5A, 0x21, 0x7C];
-        public string ReaderName => Name;
 
         // ACR122 pseudo-APDUs: FF B0 00 bb 10 read binary, FF D6 00 bb 10 <16> update binary, FF CA 00 00 00 get UID
         public int Transmit(byte[] s, byte[] r)
