@@ -1,0 +1,10 @@
+using Contracts.Contents;
+
+namespace CashModule.Interfaces;
+
+public interface IShowReceiptView : IView { }
+
+public interface IShowReceiptViewModel : IViewModelFirst
+{
+    string Text { get; set; }
+}

@@ -1,0 +1,5 @@
+using Contracts.Contents;
+
+namespace CashModule.Views.Interfaces;
+
+public interface ICashView : IView { }
