@@ -44,6 +44,8 @@ namespace DebugService
             debug.Debug();
         }
 
+        public void LogEntry(Exception exception, Contracts.Enums.ErrorLevel level) => SetDebug(level.ToString(), exception.ToString());
+
         private string GetCurrentMethodName()
         {
             var st = new StackTrace();

@@ -1,10 +1,7 @@
 using CustomerBaseModule.Strings;
-using Contracts.events;
-using CustomerBaseModule.Events;
 using CustomerBaseModule.ViewModels;
 using Contracts.ContentServices.CustomerBase;
 using CustomerBaseModule.Views;
-using Contracts.Login;
 using CustomerBaseModule.Views.Interfaces;
 using Prism.Ioc;
 using Prism.Modularity;

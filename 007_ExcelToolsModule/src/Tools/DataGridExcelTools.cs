@@ -53,14 +53,12 @@ public class DataGridExcelTools : IDataGridExcelTools
         var row = 2;
         foreach (var data in records)
         {
-            worksheet.Cell($"A{row}").Value = data.Id;
+            worksheet.Cell($"A{row}").Value = data.ID;
             // Format is set before the value so the date shows with time rather than as a serial
             // number.
             worksheet.Cell($"B{row}").Style.NumberFormat.Format = "dd.mm.yyyy hh:mm:ss";
             worksheet.Cell($"B{row}").Value = data.BookingDate;
-            // int.Parse throws on a non-numeric or out-of-range card number, aborting the whole
-            // export before any save.
-            worksheet.Cell($"C{row}").Value = int.Parse(data.CardNumber);
+            worksheet.Cell($"C{row}").Value = data.CardNumber;
             worksheet.Cell($"D{row}").Style.NumberFormat.Format = "#,##0.00 €";
             worksheet.Cell($"D{row}").Value = data.BookingValue;
             worksheet.Cell($"E{row}").Style.NumberFormat.Format = "#,##0.00 €";

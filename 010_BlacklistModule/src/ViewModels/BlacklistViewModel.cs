@@ -7,7 +7,6 @@ using Contracts.Events;
 using Contracts.Prism;
 using Contracts.Repositories;
 using Contracts.Services;
-using Contracts.Settings;
 using DomainClasses.Models;
 using Prism.Commands;
 using Prism.Events;
@@ -364,9 +363,14 @@ namespace BlacklistModule.ViewModels
 
     public BlacklistViewModel(Views.Interfaces.IBlacklistView view
       , IRegionManager regionManager
-      , IHeaderViewModel headerViewModel)
+      , IHeaderViewModel headerViewModel, IBlacklistCardRepository blackCardRepository, IAuthenticationService authenticationService
+      , ICustomerRepository customerRepository, IDebugServices debugServices)
     {
       this.headerViewModel = headerViewModel;
+      this.blackCardRepository = blackCardRepository;
+      this.authenticationService = authenticationService;
+      this.customerRepository = customerRepository;
+      this.debugServices = debugServices;
       parentRegionManager = regionManager;
       View = view;
       View.ViewModel = this;

@@ -15,6 +15,7 @@ public partial class BlacklistView : UserControl, IBlacklistView
     public BlacklistView()
     {
         InitializeComponent();
+        Loaded += BlacklistView_OnLoaded;
     }
 
     public IViewModelFirst ViewModel
@@ -29,4 +30,6 @@ public partial class BlacklistView : UserControl, IBlacklistView
         // This runs on Loaded, once the text box is in the tree and can take focus.
         Keyboard.Focus(TxtCardNumber);
     }
+
+    private void TxtCardNumber_OnKeyUp(object sender, KeyEventArgs e) => ((ViewModels.BlacklistViewModel)DataContext).TextChangedCommand.Execute(null);
 }

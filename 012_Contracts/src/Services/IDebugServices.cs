@@ -6,5 +6,6 @@ namespace Contracts.Services
     public interface IDebugServices
     {
         void SetDebug(string debugMessage, object messageDetails);
+        void LogEntry(System.Exception exception, Contracts.Enums.ErrorLevel level);
     }
 }

@@ -33,7 +33,7 @@ public class CustomerViewState
 		CurrentCustomer = customer;
 		ComeFromView = from;
 		ComeFromViewModel = fromViewModel;
-		// Action always starts as None; callers set it after construction.
-		Action = ActionType.None;
+		// Action always starts as NoSelling; callers set it after construction.
+		Action = ActionType.NoSelling;
 	}
 }

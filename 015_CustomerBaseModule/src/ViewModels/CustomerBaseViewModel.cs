@@ -285,7 +285,7 @@ public class CustomerBaseViewModel : ExtendedViewModelBase, ICustomerBaseViewMod
         MessageBox.Show(SR.Eintrag_gespeichert, "", MessageBoxButton.OK, MessageBoxImage.Information);
         // Only when the screen was opened from a running payout does saving switch the main region
         // back to the cash view; otherwise the screen stays open.
-        if (currentState.ComeFromView != ComeFrom.Cash) return;
+        if (currentState.ComeFromView != ComeFrom.Kasse) return;
         var region = parentRegionManager.Regions[KnownRegionNames.MainContentRegion];
         ViewsHelper.DeactivateActiveViews(region);
 
@@ -468,7 +468,7 @@ public class CustomerBaseViewModel : ExtendedViewModelBase, ICustomerBaseViewMod
         // legitimation.
         if (CurrentState == null)
         {
-            CurrentState = new CustomerViewState(null, ComeFrom.Cashbook, null)
+            CurrentState = new CustomerViewState(null, ComeFrom.None, null)
             {
                 SearchEnabled = true,
                 ShowLegitimation = false
@@ -485,7 +485,7 @@ public class CustomerBaseViewModel : ExtendedViewModelBase, ICustomerBaseViewMod
             {
                 // Coming from somewhere other than the cashbook without a customer starts an empty
                 // record; from the cashbook the first customer in the list is shown.
-                if (CurrentState.CurrentCustomer == null && CurrentState.ComeFromView != ComeFrom.Cashbook)
+                if (CurrentState.CurrentCustomer == null && CurrentState.ComeFromView != ComeFrom.None)
                     ExecuteNewCommand();
                 else
                 {
@@ -511,7 +511,7 @@ public class CustomerBaseViewModel : ExtendedViewModelBase, ICustomerBaseViewMod
     {
         // Every new record is marked as coming from the cashbook, which drops any earlier
         // ComeFromView, including Cash.
-        CurrentState = new CustomerViewState(new Customer(), ComeFrom.Cashbook, null);
+        CurrentState = new CustomerViewState(new Customer(), ComeFrom.None, null);
         CardList = [];
     }
 
@@ -519,7 +519,7 @@ public class CustomerBaseViewModel : ExtendedViewModelBase, ICustomerBaseViewMod
     {
         // Card assignment is refused while coming from a payout, so cards cannot be changed during
         // a running cash transaction.
-        if (CurrentState.ComeFromView == ComeFrom.Cash)
+        if (CurrentState.ComeFromView == ComeFrom.Kasse)
         {
             MessageBox.Show(SR.Kartenzuordnungen_können_nicht_aus_einer_laufenden_Auszahlung_getätigt_werden, "", MessageBoxButton.OK, MessageBoxImage.Information);
             return;
@@ -704,13 +704,13 @@ public class CustomerBaseViewModel : ExtendedViewModelBase, ICustomerBaseViewMod
             if (currentCustomer != null && currentCustomer.Name.ToUpper() != "UNBEKANNT")
             {
                 CurrentState = new CustomerViewState(currentCustomer,
-                    ComeFrom.Cash, null);
+                    ComeFrom.Kasse, null);
                 CardList = new ObservableCollection<Card>(currentCustomer.Cards);
                 
             }
             else
             {
-                CurrentState = new CustomerViewState(new Customer(), ComeFrom.Cash, null);
+                CurrentState = new CustomerViewState(new Customer(), ComeFrom.Kasse, null);
                 CardList = new ObservableCollection<Card>();
                 var category = SR.Kundenkarte;
                 var validFeature =
@@ -730,6 +730,14 @@ public class CustomerBaseViewModel : ExtendedViewModelBase, ICustomerBaseViewMod
         {
             debugServices.LogEntry(exception, ErrorLevel.Error);
         }
+    }
+
+    public bool SetNewCustomerCard(string cardNumber)
+    {
+        CurrentState = new CustomerViewState(new Customer(), ComeFrom.Kasse, null);
+        var res = Task.Run(() => customerRepository.AssignCardToCustomer(cardNumber, new DateTime(2099, 12, 31), SR.Kundenkarte, CurrentState.CurrentCustomer)).GetAwaiter().GetResult();
+        CardList = new ObservableCollection<Card>(CurrentState.CurrentCustomer.Cards);
+        return res;
     }
     private void OnActivated()
     {

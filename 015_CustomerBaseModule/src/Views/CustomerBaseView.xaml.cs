@@ -17,6 +17,7 @@ namespace CustomerBaseModule.Views
         public CustomerBaseView()
         {
             InitializeComponent();
+            Loaded += (s, e) => (DataContext as ViewModels.CustomerBaseViewModel)?.LoadCommand.Execute(null);
         }
 
         public IViewModelFirst ViewModel
@@ -45,6 +46,7 @@ namespace CustomerBaseModule.Views
 
         private void TxtSearch_KeyUp(object sender, KeyEventArgs e)
         {
+            (DataContext as ViewModels.CustomerBaseViewModel)?.CmbKundenKeyUpCommand.Execute(null);
         }
 
         private void CmbKundenTextChanged(object sender, TextChangedEventArgs e)

@@ -1,0 +1,5 @@
+using Contracts.Contents;
+
+namespace BlacklistModule.Views.Interfaces;
+
+public interface IBlacklistView : IView { }

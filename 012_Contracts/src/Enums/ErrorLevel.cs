@@ -1,0 +1,3 @@
+namespace Contracts.Enums;
+
+public enum ErrorLevel { Error }

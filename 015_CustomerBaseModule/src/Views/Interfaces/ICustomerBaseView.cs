@@ -1,0 +1,5 @@
+using Contracts.Contents;
+
+namespace CustomerBaseModule.Views.Interfaces;
+
+public interface ICustomerBaseView : IView { }
