@@ -1,6 +1,7 @@
 using Contracts.Repositories;
 using DomainClasses.Models;
 using MongoDB.Entities;
+using MongoDB.Driver;
 using System;
 using System.Collections.Generic;
 using System.Linq;

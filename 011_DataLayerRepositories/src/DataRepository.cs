@@ -64,7 +64,7 @@ public class DataRepository : IDataRepository
 
     // Aggregation
 
-    public async Task<(decimal sumValue, int countValue)> GetUmsatz(List<string> cards)
+    public async Task<(decimal, int)> GetUmsatz(List<string> cards)
     {
         // Card numbers arrive as strings but are stored as integers; a non-numeric entry makes
         // int.Parse throw before any query runs.
@@ -102,7 +102,7 @@ public class DataRepository : IDataRepository
         return (resultValue, resultValuesCount);
     }
 
-    public async Task<(decimal sumValue, int countValue)> GetUmsatzVorjahr(List<string> cards)
+    public async Task<(decimal, int)> GetUmsatzVorjahr(List<string> cards)
     {
         var cardNumbers = cards.Select(card => int.Parse(card)).ToArray();
         // The year is taken from the local clock, so a call on January 1st already counts the year

@@ -41,6 +41,9 @@ public class SettingRepository : ISettingRepository
         await entity.SaveAsync();
     }
 
+    public async void Update(Setting entity) => await entity.SaveAsync();
+    public async void Delete(Setting entity) => await entity.DeleteAsync();
+
     /// <summary>
     /// Logs the change, then updates the setting or creates it if missing. Settings are kept per
     /// register through CashNumber, but "Language" is stored with a null CashNumber so every

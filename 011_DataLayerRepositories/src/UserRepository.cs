@@ -113,6 +113,20 @@ public class UserRepository : IUserRepository
         return new User() { ID = "-1", UserName = string.Empty, Roles = null };
     }
 
+    public User GetUserNone() => CreateUserNone();
+    public User GetNewUserObject() => new User();
+    public User GetUserPerId(long id) => FindByCondition(t => t.ID == id.ToString()).SingleOrDefault();
+    public User GetUserPerPin(string userName, string pin) => FindByCondition(t => t.UserName == userName && t.Password == pin).SingleOrDefault();
+    public Task SaveUserAsync(User currentUser) => currentUser.SaveAsync();
+    public Task DeleteUserAsync(User currentUser) => currentUser.DeleteAsync();
+
+    public bool SaveNewPasswordFromUser(User user, string password)
+    {
+        user.Password = password;
+        try { Run.Sync(() => user.SaveAsync()); return true; }
+        catch (Exception) { return false; }
+    }
+
     public string GetStandardUserPassword()
     {
         // Returns null when no Standardnutzer exists or it has no password. SingleOrDefault throws

@@ -1,0 +1,8 @@
+using DomainClasses.Models;
+
+namespace Contracts.Repositories
+{
+    public interface ITranslationRepository : IRepositoryBase<Translations>
+    {
+    }
+}
