@@ -141,8 +141,8 @@ public class DataRepository : IDataRepository
     {
         var invCollect = DB.Collection<ReceiptNumber>();
         var inv = new ReceiptNumber() { Created = DateTime.Now };
-        // The number combines today's date with the entity ID, formatted before SaveAsync, so it
-        // depends on the ID being set at construction.
+        // The number combines today's date with the entity ID, which the first SaveAsync assigns.
+        await inv.SaveAsync();
         inv.Number = $"{DateTime.Today:yyyy-MM-dd-}B-{inv.ID:00000}";
 
         await inv.SaveAsync();

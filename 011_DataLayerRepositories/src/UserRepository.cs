@@ -61,7 +61,7 @@ public class UserRepository : IUserRepository
     {
         if(await collection.CountDocumentsAsync(t=>true) < 3)
         {
-            var admin = await DB.Find<User>().MatchID("0").ExecuteSingleAsync();
+            var admin = await DB.Find<User>().MatchID("1").ExecuteSingleAsync();
             if(admin == null)
             {
                 var ad = new User()

@@ -4,6 +4,7 @@ using System.Reflection;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization;
 using MongoDB.Bson.Serialization.Attributes;
+using MongoDB.Bson.Serialization.Conventions;
 using MongoDB.Bson.Serialization.Serializers;
 using MongoDB.Driver;
 
@@ -41,7 +42,7 @@ public static class DB
         await database.RunCommandAsync((Command<BsonDocument>)"{ ping: 1 }");
     }
 
-    // Decimals as Decimal128 (sums run on the server); object members may hold any of the program's entities.
+    // Decimals as Decimal128 (sums run on the server); object members may hold any of the program's entities; an entity's ID is its id even without [BsonId].
     private static void RegisterSerializers()
     {
         if (serializersRegistered) return;
@@ -49,6 +50,7 @@ public static class DB
         BsonSerializer.TryRegisterSerializer(new DecimalSerializer(BsonType.Decimal128));
         BsonSerializer.TryRegisterSerializer(new NullableSerializer<decimal>(new DecimalSerializer(BsonType.Decimal128)));
         BsonSerializer.TryRegisterSerializer(new ObjectSerializer(_ => true));
+        ConventionRegistry.Register("ID", new ConventionPack { new NamedIdMemberConvention("ID") }, t => typeof(IEntity).IsAssignableFrom(t));
         AppDomain.CurrentDomain.AssemblyLoad += (_, e) => RegisterEntityClassMaps(e.LoadedAssembly);
         foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies()) RegisterEntityClassMaps(assembly);
     }
