@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Management;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Runtime.InteropServices;
@@ -23,13 +22,11 @@ using Contracts.Controllers;
 using Contracts.Enums;
 using Contracts.Events;
 using Contracts.Helpers;
-using Contracts.Models;
 using Contracts.Prism;
 using Contracts.Regions;
 using Contracts.Repositories;
 using Contracts.Services;
 using DomainClasses.Models;
-using JetBrains.Annotations;
 using MongoDB.Entities;
 using Microsoft.Extensions.Configuration;
 using PCSC;
@@ -44,7 +41,6 @@ using Prism.Mvvm;
 using Prism.Navigation.Regions;
 using Reactive.Bindings;
 using Reactive.Bindings.Extensions;
-using SC_Cash.Classes;
 using SC_Cash.Strings;
 
 namespace SC_Cash.ViewModels;
@@ -306,7 +302,7 @@ public class MainWindowViewModel : ViewModelBase, IDisposable
                 }
                 catch (Exception ex)
                 {
-                    dialogService.ShowNotification(ex.Message);
+                    dialogService.ShowNotification(ex.Message, _ => { });
                 }
             }
             catch (Exception er)

@@ -5,6 +5,7 @@ using Contracts.Enums;
 using Contracts.Services;
 using DomainClasses.Models;
 using Microsoft.Extensions.Configuration;
+using MongoDB.Entities;
 
 namespace Contracts.Controllers;
 
@@ -33,6 +34,11 @@ public class Controller : IController
         MaxDelayMs = Number(ConfigNames.MaxDelayMs, 0);
         SoftwareVersion = typeof(Controller).Assembly.GetName().Version?.ToString();
     }
+
+    /// <summary>The start's database: section "Database" (Name, Host, Port), defaults SC_Cash on 127.0.0.1:27017.</summary>
+    public static Task InitDatabaseAsync(IConfigurationRoot configuration) =>
+        DB.InitAsync(configuration["Database:Name"] ?? "SC_Cash", configuration["Database:Host"] ?? "127.0.0.1",
+            int.TryParse(configuration["Database:Port"], out var port) ? port : 27017);
 
     private int Number(string key, int defaultValue) => int.TryParse(ConfigurationRoot[key], out var value) ? value : defaultValue;
 
