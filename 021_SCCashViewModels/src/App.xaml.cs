@@ -39,7 +39,10 @@ public partial class App : PrismApplication
     protected override void ConfigureModuleCatalog(IModuleCatalog moduleCatalog)
     {
         moduleCatalog.AddModule<ConnectionCenter.ConnectionCenterModule>()
-            .AddModule<PrinterModule.PrinterModule>();
+            .AddModule<PrinterModule.PrinterModule>()
+            .AddModule<ExcelToolsModule.ExcelModule>()
+            .AddModule<BlacklistModule.BlacklistModule>()
+            .AddModule<CustomerBaseModule.CustomerBaseModule>();
     }
 
     protected override Window CreateShell() => Container.Resolve<MainWindow>();
