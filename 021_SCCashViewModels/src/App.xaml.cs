@@ -38,7 +38,9 @@ public partial class App : PrismApplication
 
     protected override void ConfigureModuleCatalog(IModuleCatalog moduleCatalog)
     {
-        moduleCatalog.AddModule<ConnectionCenter.ConnectionCenterModule>()
+        moduleCatalog.AddModule<DataLayer.DataLayerModule>()
+            .AddModule<TranslationService.TranslationModule>()
+            .AddModule<ConnectionCenter.ConnectionCenterModule>()
             .AddModule<PrinterModule.PrinterModule>()
             .AddModule<ExcelToolsModule.ExcelModule>()
             .AddModule<BlacklistModule.BlacklistModule>()
