@@ -542,6 +542,15 @@ namespace SettingsModule.Strings {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Schreibvorgang abgeschlossen!.
+        /// </summary>
+        public static string Schreibvorgang_abgeschlossen {
+            get {
+                return ResourceManager.GetString("Schreibvorgang abgeschlossen!", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Schreibvorgang der 2. Karte abgebrochen.
         /// </summary>
         public static string Schreibvorgang_der_2__Karte_abgebrochen {

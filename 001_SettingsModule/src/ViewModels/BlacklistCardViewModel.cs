@@ -21,6 +21,7 @@ using Contracts.Extensions;
 
 namespace SettingsModule.ViewModels
 {
+    using SettingsModule = global::SettingsModule;
     /// <summary>
     /// Writes the sorted blacklist onto cards. A contactless card takes up to 84 numbers in one
     /// write. Contact cards take 22 each, so a list longer than 22 needs a second card.
@@ -158,7 +159,7 @@ namespace SettingsModule.ViewModels
             // Result codes: 0 means the second contact card was written, 1 means the second card
             // failed, 2 means the first card or the contactless card was written, 3 means the
             // write failed, and 4 means there was no list.
-            bw.DoWork += async (o, s) =>
+            bw.DoWork += (o, s) => Task.Run(async () =>
             {
                 if (blacklist != null && blacklist.Count >= 0)
                 {
@@ -214,7 +215,7 @@ namespace SettingsModule.ViewModels
                 }
                 else
                     s.Result = 4;// Keine entsprechende Karte
-            };
+            }).Wait();
             bw.WorkerSupportsCancellation = true;
             bw.RunWorkerCompleted += async (s, e) =>
             {
@@ -381,6 +382,7 @@ namespace SettingsModule.ViewModels
         {
             if (IsActive)
             {
+                LoadedCommand.Execute(null);
             }
         }
 

@@ -1,11 +1,7 @@
-using Contracts.Commands;
 using Contracts.Contents;
 using Contracts.ContentServices.Authentication;
-using Contracts.ContentServices.BookingServices;
 using Contracts.Controllers;
-using Contracts.Entities;
 using Contracts.Enums;
-using Contracts.Navigation;
 using Contracts.Repositories;
 using Contracts.Regions;
 using Contracts.Services;
@@ -18,7 +14,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using System.IO;
 using Contracts.Events;
-using Contracts.Resources;
 using Contracts.Helpers;
 using System.Timers;
 
@@ -120,17 +115,16 @@ namespace SettingsModule.ViewModels
         public ICommand ShowStoragePathCommand => showStoragePathCommand ?? (showStoragePathCommand = new DelegateCommand(ExecuteShowStoragePathCommand));
 
         /// <summary>
-        /// Saves first, so the storage path view opens with the current edits persisted. The save
-        /// also starts the delayed back navigation.
+        /// Saves first, so the storage path view opens with the current edits persisted.
         /// </summary>
         private void ExecuteShowStoragePathCommand()
         {
-            ExecuteSaveCommand();
+            SaveCommandAsync();
 
             IRegion region = parentRegionManager.Regions[KnownRegionNames.MainContentRegion];
 
             var viewModel = containerProvider.Resolve<IStoragePathViewModel>();
-            IRegionManager generalRegionManager = region.Add(viewModel.View);
+            IRegionManager generalRegionManager = region.Add(viewModel.View, null, true);
             viewModel.ScopedRegionManager = generalRegionManager;
 
             region.Activate(viewModel.View);

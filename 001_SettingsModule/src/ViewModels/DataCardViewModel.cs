@@ -1,13 +1,9 @@
-using Contracts.Commands;
 using Contracts.Contents;
 using Contracts.Controllers;
-using Contracts.Entities;
 using Contracts.Enums;
 using Contracts.Helpers;
-using Contracts.Navigation;
 using Contracts.Repositories;
 using Contracts.Regions;
-using Contracts.Resources;
 using Contracts.Services;
 using Prism.Commands;
 using Prism.Navigation.Regions;
@@ -21,6 +17,7 @@ using System.Windows.Threading;
 
 namespace SettingsModule.ViewModels
 {
+    using SettingsModule = global::SettingsModule;
     /// <summary>
     /// Writes a new numbered data card through the terminal's card reader, with the header showing
     /// progress.
@@ -79,7 +76,7 @@ namespace SettingsModule.ViewModels
             {
                 headerViewModel.IsBusy = true;
                 IsIndeterminate = true;
-                debugServices.SetDebug("Erstellen Datenkarte beginnt...");
+                debugServices.SetDebug("Erstellen Datenkarte beginnt...", null);
                 bool isNoDataCard = false;
 
                 DoEvents();
@@ -103,7 +100,7 @@ namespace SettingsModule.ViewModels
                         debugServices.SetDebug("keine Datenkarte gefunden: " + ccAcceptance, ccAcceptance);
                         isNoDataCard = true;
                         headerViewModel.Message = SettingsModule.Strings.SR.ResourceManager.GetString("Vorgang abgebrochen. Bitte Karte ziehen", Thread.CurrentThread.CurrentUICulture);
-                        debugServices.SetDebug("Vorgang abgebrochen");
+                        debugServices.SetDebug("Vorgang abgebrochen", null);
                         // This early return leaves IsBusy and IsIndeterminate set, so the header
                         // stays busy after an abort.
                         return;
@@ -113,7 +110,7 @@ namespace SettingsModule.ViewModels
                 // The number is requested per licence key and must be fetched before the write. It
                 // is written zero-padded to eight digits, for example 42 becomes "00000042".
                 long nummer = await protocolRepository.GetNextDataCardNumber(appController.LicenseKey);
-                debugServices.SetDebug("Datenkarten-Nr.: " + nummer);
+                debugServices.SetDebug("Datenkarten-Nr.: " + nummer, null);
 
                 // Created with count 0 and max 1. It is handed to the write call, which decides
                 // whether it is released.

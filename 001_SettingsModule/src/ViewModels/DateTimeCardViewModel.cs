@@ -1,10 +1,7 @@
-using Contracts.Commands;
-using Contracts.Components;
 using Contracts.Contents;
 using Contracts.Controllers;
 using Contracts.Enums;
 using Contracts.Helpers;
-using Contracts.Navigation;
 using Contracts.Regions;
 using Contracts.Services;
 using Prism.Commands;
@@ -19,7 +16,7 @@ namespace SettingsModule.ViewModels
     /// <summary>
     /// Writes the entered date and time onto a date/time card through the card reader.
     /// </summary>
-    public class DateTimeCardViewModel : ExtendedViewModelBase, IDateTimeCardViewModel
+    public class DateTimeCardViewModel : ExtendedViewModelBase, IDateTimeCardViewModel, ICardEvents
     {
         private ICommand backCommand;
         private ICommand writeCommand;
@@ -96,7 +93,7 @@ namespace SettingsModule.ViewModels
             ReadyToWrite = true;
         }
 
-        public void CardEjected()
+        public void CardRemoved()
         {
             ReadyToWrite = false;
             headerViewModel.Message = string.Empty;
@@ -127,6 +124,7 @@ namespace SettingsModule.ViewModels
 
         private void OnActivated()
         {
+            if (IsActive) appController.ActiveViewModel = this;
         }
 
         public IRegionManager ScopedRegionManager

@@ -91,6 +91,7 @@ namespace SettingsModule.ViewModels
         {
             if (IsActive)
             {
+                LoadedCommand.Execute(null);
                 // If the user lacks the admin role, ServiceEnabled keeps whatever value it had
                 // before.
                 var isService = (authenticationService.CurrentUser.Roles.Contains("AdminRole"));
@@ -186,7 +187,7 @@ namespace SettingsModule.ViewModels
                 SetProperty(ref leser, value);
                 // The door label is looked up with the value set just before it, not the previous
                 // one. .Result blocks the UI thread until the store answers.
-                var preiseName = settingRepository.GetKey("Door " + leser, "").Result;
+                var preiseName = Task.Run(() => settingRepository.GetKey<string>("Door " + leser, "")).Result;
                 if (IsTuerleser) LblTuer = preiseName;
             }
         }
@@ -237,7 +238,7 @@ namespace SettingsModule.ViewModels
                 // Stored prices are formatted with two decimals for display. If reading or parsing
                 // fails, the field falls back to "0,00", which has a comma separator and so parses
                 // as zero only in cultures that use a decimal comma.
-                Preis1a = string.Format("{0:0.00}", await settingRepository.GetKey("Preis1", (decimal)0.00));
+                Preis1a = string.Format("{0:0.00}", await settingRepository.GetKey<decimal>("Preis1", (decimal)0.00));
             }
             catch (Exception ex)
             {
@@ -245,7 +246,7 @@ namespace SettingsModule.ViewModels
             }
             try
             {
-                Preis2a = string.Format("{0:0.00}", await settingRepository.GetKey("Preis2", (decimal)0.00));
+                Preis2a = string.Format("{0:0.00}", await settingRepository.GetKey<decimal>("Preis2", (decimal)0.00));
             }
             catch (Exception ex)
             {
@@ -253,7 +254,7 @@ namespace SettingsModule.ViewModels
             }
             try
             {
-                Preis3a = string.Format("{0:0.00}", await settingRepository.GetKey("Preis3", (decimal)0.00));
+                Preis3a = string.Format("{0:0.00}", await settingRepository.GetKey<decimal>("Preis3", (decimal)0.00));
             }
             catch (Exception ex)
             {
@@ -261,7 +262,7 @@ namespace SettingsModule.ViewModels
             }
             try
             {
-                Preis4a = string.Format("{0:0.00}", await settingRepository.GetKey("Preis4", (decimal)0.00));
+                Preis4a = string.Format("{0:0.00}", await settingRepository.GetKey<decimal>("Preis4", (decimal)0.00));
             }
             catch (Exception ex)
             {
@@ -270,7 +271,7 @@ namespace SettingsModule.ViewModels
 
             try
             {
-                var mn = await settingRepository.GetKey("Mobilfunknummer", "+4915100000000");
+                var mn = await settingRepository.GetKey<string>("Mobilfunknummer", "+4915100000000");
                 // A null value from the store becomes an empty string so the bound text field
                 // never receives null.
                 Mobilfunknummer = mn ?? "";
@@ -281,7 +282,7 @@ namespace SettingsModule.ViewModels
             }
             try
             {
-                SmsIndex = await settingRepository.GetKey("SMSIndex", 0);
+                SmsIndex = await settingRepository.GetKey<int>("SMSIndex", 0);
             }
             catch (Exception ex)
             {
@@ -520,7 +521,7 @@ namespace SettingsModule.ViewModels
         internal async Task<string> GetTuerbezeichnung()
         {
             // If no label is stored, the default uses the reader number, for example "Tür 3".
-            return await settingRepository.GetKey("Door " + Leser, "Tür " + Leser);
+            return await settingRepository.GetKey<string>("Door " + Leser, "Tür " + Leser);
         }
 
         private void WriteWork(object sender, DoWorkEventArgs e)

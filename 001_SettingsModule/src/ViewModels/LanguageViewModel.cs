@@ -1,10 +1,5 @@
 using Contracts.Contents;
 using Contracts.Controllers;
-using Contracts.ContentServices.Language;
-using Contracts.ContentServices.Computer;
-using Contracts.ContentServices.Log;
-using Contracts.DataGateway;
-using Contracts.DataGateway.Repositories;
 using Contracts.Extensions;
 using Contracts.Helpers;
 using Contracts.Regions;
@@ -21,6 +16,7 @@ using Prism.Ioc;
 
 namespace SettingsModule.ViewModels
 {
+    using SettingsModule = global::SettingsModule;
     /// <summary>
     /// Settings screen for the interface language. Choosing an entry switches the translation
     /// source at once, stores the choice and asks the user to restart.
@@ -153,7 +149,7 @@ namespace SettingsModule.ViewModels
                 headerViewModel.Message = SettingsModule.Strings.SR.Sprache;
                 // The change is already saved at this point, and the message only tells the user a
                 // restart is needed for it to take full effect.
-                MessageBox.Show(SettingsModule.Strings.SR.BittestarteSieSCCashererneutdamitdieÄnderungwirksamwird,"", MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBox.Show(SettingsModule.Strings.SR.Bitte_starten_Sie_SC_Cash_erneut__damit_die_Änderung_wirksam_wird,"", MessageBoxButton.OK, MessageBoxImage.Information);
             }
         }
     }

@@ -1,16 +1,7 @@
-using Contracts.ContentServices.Language;
 using Contracts.Contents;
 using Contracts.ContentServices.Authentication;
-using Contracts.ContentServices.Computer;
-using Contracts.ContentServices.ContentSharing;
-using Contracts.ContentServices.Log;
-using Contracts.ContentServices.Lost;
-using Contracts.ContentServices.Monetary;
 using Contracts.ContentServices.Opendoor;
-using Contracts.ContentServices.Player;
 using Contracts.Controllers;
-using Contracts.DataGateway;
-using Contracts.DataGateway.Repositories;
 using Contracts.Extensions;
 using Contracts.Helpers;
 using Contracts.Regions;

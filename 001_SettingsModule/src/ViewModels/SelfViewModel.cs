@@ -1,10 +1,7 @@
-using Contracts.ContentServices.Log;
 using Contracts.ContentServices.Self;
 using Contracts.Contents;
 using Contracts.Controllers;
 using Contracts.ContentServices.Authentication;
-using Contracts.ContentServices.ContentSharing;
-using Contracts.DataGateway;
 using Contracts.Extensions;
 using Contracts.Helpers;
 using Contracts.Regions;

@@ -1,11 +1,4 @@
 using Contracts.ContentServices.Authentication;
-using Contracts.ContentServices.Color;
-using Contracts.ContentServices.Computer;
-using Contracts.ContentServices.Graphic;
-using Contracts.ContentServices.Log;
-using Contracts.ContentServices.Monetary;
-using Contracts.ContentServices.Transactions;
-using Contracts.ContentServices.Buttons;
 using Contracts.Contents;
 using Contracts.Controllers;
 using Contracts.Helpers;
@@ -23,7 +16,6 @@ using System.Windows.Input;
 using Contracts.ContentServices.Opendoor;
 using Contracts.ContentServices.Self;
 using Contracts.ContentServices.Printer;
-using Contracts.ContentServices.Language;
 
 namespace SettingsModule.ViewModels
 {

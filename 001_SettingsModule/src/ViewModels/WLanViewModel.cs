@@ -221,6 +221,7 @@ public class WLanViewModel : ExtendedViewModelBase, IWLanViewModel
   {
     if (IsActive)
     {
+      LoadedCommand.Execute(null);
     }
   }
   #endregion // Callbacks

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using DomainClasses.Services;
 using SettingsModule.Interfaces;
 using SettingsModule.ViewModels;
 using SettingsModule.Strings;
