@@ -124,7 +124,7 @@ namespace SettingsModule.ViewModels
             IRegion region = parentRegionManager.Regions[KnownRegionNames.MainContentRegion];
 
             var viewModel = containerProvider.Resolve<IStoragePathViewModel>();
-            IRegionManager generalRegionManager = region.Add(viewModel.View, null, true);
+            IRegionManager generalRegionManager = region.Add(viewModel.View);
             viewModel.ScopedRegionManager = generalRegionManager;
 
             region.Activate(viewModel.View);

@@ -28,5 +28,8 @@ namespace SettingsModule.Views
         /// The view model.
         /// </value>
         public IViewModelFirst ViewModel { get => (IPrinterViewModel)DataContext; set => DataContext = value; }
+
+        void CmbPrinter_SelectionChanged(object sender, SelectionChangedEventArgs e) => ((ViewModels.PrinterViewModel)DataContext).SelectionChangedCommand.Execute(null);
+        void CmbBaudrate_SelectionChanged(object sender, SelectionChangedEventArgs e) => ((ViewModels.PrinterViewModel)DataContext).SelectionBaudrateChangedCommand.Execute(null);
     }
 }
