@@ -40,6 +40,7 @@ public partial class App : PrismApplication
     {
         moduleCatalog.AddModule<DataLayer.DataLayerModule>()
             .AddModule<TranslationService.TranslationModule>()
+            .AddModule<SettingsModule.SettingsModule>()
             .AddModule<ConnectionCenter.ConnectionCenterModule>()
             .AddModule<PrinterModule.PrinterModule>()
             .AddModule<ExcelToolsModule.ExcelModule>()
