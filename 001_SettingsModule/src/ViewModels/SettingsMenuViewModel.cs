@@ -142,6 +142,8 @@ namespace SettingsModule.ViewModels
             }
         }
 
+        public ICommand ShowChangePasswordCommand => new DelegateCommand(() => Aggregator.GetEvent<Contracts.Events.ChangePasswordEvent>().Publish());
+
         
 
         private void ExecuteShowSelfCommand()

@@ -59,13 +59,13 @@ namespace AuthenticationService.Services
             }
         }
 
-        private void ShowLogin(string regionName)
+        private async void ShowLogin(string userName)
         {
             var viewModel = unityContainer.Resolve<ILoginViewModel>();
-            var region = regionManager.Regions[regionName];
+            var region = regionManager.Regions[KnownRegionNames.MainContentRegion];
             region.Add(viewModel.View);
             var userRepository = unityContainer.Resolve<Contracts.Repositories.IUserRepository>();
-            users = userRepository.GetActiveUsers();
+            users = await userRepository.GetActiveUsers();
             viewModel.UserList = new ObservableCollection<User>(users);
             region.Activate(viewModel.View);
             region.Views.Count();
@@ -75,9 +75,9 @@ namespace AuthenticationService.Services
         {
             CurrentUser = new User
             {
-                Id = -1,
+                ID = "-1",
                 UserName = string.Empty,
-                Role = null
+                Roles = []
             };
             eventAggregator.GetEvent<LogoutEvent>().Publish();
         }
@@ -92,12 +92,12 @@ namespace AuthenticationService.Services
 
         public bool IsUserAuthenticated()
         {
-            return CurrentUser?.Id >= 0;
+            return CurrentUser != null && CurrentUser.ID != "-1";
         }
 
-        public bool IsValidUser(string userName, string password)
+        public async Task<bool> IsValidUser(string userName, string password)
         {
-            if (SetUser(userName, password))
+            if (await SetUser(userName, password))
             {
                 // CurrentUser ist gesetzt
                 var name = userName;
@@ -115,15 +115,15 @@ namespace AuthenticationService.Services
 
         public bool IsUserAuthorized(string role)
         {
-            if (CurrentUser?.Role == null)
+            if (CurrentUser?.Roles == null)
             {
                 return false;
             }
 
-            return CurrentUser.Role.RoleName == role;
+            return CurrentUser.Roles.Contains(role);
         }
 
-        private bool SetUser(string userName, string password)
+        private async Task<bool> SetUser(string userName, string password)
         {
             if (password == string.Empty)
             {
@@ -133,7 +133,7 @@ namespace AuthenticationService.Services
             if (users == null)
             {
                 var userRepository = unityContainer.Resolve<Contracts.Repositories.IUserRepository>();
-                users = userRepository.GetActiveUsers();
+                users = await userRepository.GetActiveUsers();
             }
 
             var user = users.SingleOrDefault(t => t.UserName == userName && t.Password == password);

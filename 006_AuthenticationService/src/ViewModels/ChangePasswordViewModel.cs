@@ -99,9 +99,9 @@ namespace AuthenticationService.ViewModels
             return password.Length >= 8 && password.Length <= 15;
         }
 
-        private void OkExecute()
+        private async void OkExecute()
         {
-            if (!authentificationService.IsValidUser(authentificationService.User, OldPassword))
+            if (!await authentificationService.IsValidUser(authentificationService.User, OldPassword))
             {
                 Message = Visibility.Visible;
                 return;

@@ -155,7 +155,7 @@ namespace AuthenticationService.ViewModels
             IsVisible = Visibility.Visible;
         }
 
-        public void LogInAutomatically()
+        public async void LogInAutomatically()
         {
             var userRepository = containerProvider.Resolve<Contracts.Repositories.IUserRepository>();
             UserName = SR.ResourceManager.GetString("Standardnutzer", Thread.CurrentThread.CurrentUICulture);
@@ -168,12 +168,12 @@ namespace AuthenticationService.ViewModels
                 name = "Standardnutzer";
             }
 
-            if (authentificationService.IsValidUser(name, Password))
+            if (await authentificationService.IsValidUser(name, Password))
             {
                 Password = null;
                 ((ILoginView)View).ResetPassword();
                 var region = parentRegionManager.Regions[KnownRegionNames.MainContentRegion];
-                var viewmodel = containerProvider.Resolve<ILoginViewModel>();
+                var viewmodel = containerProvider.Resolve<ICashViewModel>();
                 var manager = region.Add(viewmodel.View, null, true);
                 viewmodel.ScopedRegionManager = manager;
                 region.Activate(viewmodel.View);
@@ -184,10 +184,10 @@ namespace AuthenticationService.ViewModels
             }
         }
 
-        private void SetUserList()
+        private async void SetUserList()
         {
             var userRepository = containerProvider.Resolve<Contracts.Repositories.IUserRepository>();
-            UserList = new System.Collections.ObjectModel.ObservableCollection<User>(userRepository.GetActiveUsers());
+            UserList = new System.Collections.ObjectModel.ObservableCollection<User>(await userRepository.GetActiveUsers());
         }
 
         private void ExecuteEnterCommand()
@@ -195,10 +195,10 @@ namespace AuthenticationService.ViewModels
             OkExecute();
         }
 
-        private void OkExecute()
+        private async void OkExecute()
         {
             logger?.Log($"Authentifizierung gestartet für {UserName}", Category.Info, Priority.None);
-            if (authentificationService.IsValidUser(UserName, Password))
+            if (await authentificationService.IsValidUser(UserName, Password))
             {
                 Password = null;
                 ((ILoginView)View).ResetPassword();

@@ -6,7 +6,7 @@ using System;
 namespace Contracts.Regions;
 
 /// <summary>
-/// Plain navigation base. Its IsActive setter raises only PropertyChanged, never IsActiveChanged.
+/// Plain navigation base. Its IsActive setter raises PropertyChanged and, on a change, IsActiveChanged.
 /// </summary>
 public class ViewModelBase : BindableBase, INavigationAware, IRegionAware, IActiveAware
 {
@@ -17,7 +17,7 @@ public class ViewModelBase : BindableBase, INavigationAware, IRegionAware, IActi
     public bool IsActive
     {
         get => isActive;
-        set => SetProperty(ref isActive, value);
+        set { if (SetProperty(ref isActive, value)) OnIsActiveChanged(EventArgs.Empty); }
     }
 
     public string Title

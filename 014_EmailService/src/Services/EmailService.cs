@@ -4,6 +4,7 @@ using Contracts.Services;
 using DomainClasses.Models;
 using MailKit.Net.Smtp;
 using MimeKit;
+using System.IO;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using ILogger = Prism.Logging.ILoggerFacade;
@@ -26,15 +27,15 @@ public class EmailService : IEmailService
         var message = new MimeMessage();
         // The stored Address setting is looked up with appController.Address as its fallback
         // value; its Name and Email become the sender.
-        var address = (Address)settingRepository
-            .GetKey(nameof(Address), appController.Address);
+        var address = await settingRepository
+            .GetKey<Address>(nameof(Address), appController.Address);
         message.From.Add(new MailboxAddress(address.Name, address.Email));
         message.To.Add(new MailboxAddress(record.Customer.Name, record.Customer.Email));
         message.Subject = $"Ihre Rechnung vom {address.Name}";
         var builder = new BodyBuilder
         {
-            TextBody = ProcessEmailText((string)settingRepository
-            .GetKey("TemplateEmailText",
+            TextBody = ProcessEmailText(await settingRepository
+            .GetKey<string>("TemplateEmailText",
             $"Ihre Rechnung wurde eben verschickt." +
             "\n\nMit freundlichen Grüßen" +
             $"\nIhr Team vom {address.Name}"))
@@ -55,8 +56,8 @@ public class EmailService : IEmailService
                 ServerCertificateValidationCallback =
                      (s, c, h, e) => e == SslPolicyErrors.None
             };
-            await client.ConnectAsync("mail.example", 25, false).ConfigureAwait(false);
-            await client.AuthenticateAsync("sender@mail.example", "<password>").ConfigureAwait(false);
+            await client.ConnectAsync(await settingRepository.GetKey<string>("SmtpHost", "mail.example"), await settingRepository.GetKey<int>("SmtpPort", 25), false).ConfigureAwait(false);
+            await client.AuthenticateAsync(await settingRepository.GetKey<string>("SmtpUser", "sender@mail.example"), await settingRepository.GetKey<string>("SmtpPassword", "<password>")).ConfigureAwait(false);
             await client.SendAsync(message).ConfigureAwait(false);
             await client.DisconnectAsync(true).ConfigureAwait(false);
             logger?.Log($"Email an {record.Customer.Name} mit Rechnung " +

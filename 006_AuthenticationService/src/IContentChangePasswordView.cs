@@ -1,0 +1,5 @@
+namespace AuthenticationService;
+
+public interface IContentChangePasswordView : Contracts.Contents.IView
+{
+}
