@@ -39,7 +39,10 @@ public partial class App : PrismApplication
     protected override void ConfigureModuleCatalog(IModuleCatalog moduleCatalog)
     {
         moduleCatalog.AddModule<DataLayer.DataLayerModule>()
+            .AddModule<AuthenticationService.AuthenticationModule>()
+            .AddModule<DebugService.DebugServiceModule>()
             .AddModule<TranslationService.TranslationModule>()
+            .AddModule<EmailService.EmailServiceModule>()
             .AddModule<SettingsModule.SettingsModule>()
             .AddModule<ConnectionCenter.ConnectionCenterModule>()
             .AddModule<PrinterModule.PrinterModule>()
