@@ -6,6 +6,9 @@ using System.Collections.Generic;
 using System.Linq;
 using DataLayer.Strings;
 using System.Threading;
+using System.IO;
+using Contracts.Controllers;
+using LiteDB;
 
 using System.Threading.Tasks;
 
@@ -25,6 +28,10 @@ namespace DataLayer.Repositories
         public IUserRepository Users { get; set; }
         public ISettingRepository Settings { get; set; }
         public IBelegeExtendedRepository BelegeExtended { get; set; }
+        private readonly IController appController;
+        private ILiteDatabase database;
+        /// <summary>File storage of receipts: "Storage.db" in the storage folder (DbPath), opened shared on first use.</summary>
+        public ILiteDatabase Database => database ??= new LiteDatabase($"Filename={Path.Combine(Directory.CreateDirectory(appController.DbPath).FullName, "Storage.db")};Connection=shared");
 
 
         /// <summary>
@@ -71,7 +78,7 @@ namespace DataLayer.Repositories
 
         }
 
-        public CardDataService(ICustomerRepository customerRepository, ISettingRepository settingRepository, IDataRepository dataRepository, IBelegeExtendedRepository belegeExtendedRepository, IUserRepository userRepository, IRecordRepository recordRepository, IProtocolRepository protocolRepository)
+        public CardDataService(ICustomerRepository customerRepository, ISettingRepository settingRepository, IDataRepository dataRepository, IBelegeExtendedRepository belegeExtendedRepository, IUserRepository userRepository, IRecordRepository recordRepository, IProtocolRepository protocolRepository, IController appController)
         {
             Customers = customerRepository;
             Settings = settingRepository;
@@ -80,6 +87,7 @@ namespace DataLayer.Repositories
             Daten = dataRepository;
             BelegeExtended = belegeExtendedRepository;
             Users= userRepository;
+            this.appController = appController;
         }
     }
 }

@@ -30,7 +30,7 @@ public class SepaDirectDebit : ISepa
         this.loggerFacade = loggerFacade;
              // The sender address is read once at construction, so a later settings change only
              // reaches new instances.
-             address =(Address)sR.GetKey("Address",appController.Address);
+             address =Task.Run(() => sR.GetKey<Address>("Address",appController.Address)).Result;
     }
 
     public void Create(DomainClasses.Models.Record record)
@@ -99,7 +99,7 @@ public class SepaDirectDebit : ISepa
             }
             catch
             {
-                MessageBox.Show("Bundesbank Datendatei konnte nicht geladen werden!");
+                new Action(() => MessageBox.Show("Bundesbank Datendatei konnte nicht geladen werden!"))();
                 return;
             }
 

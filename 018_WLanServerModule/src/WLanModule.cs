@@ -20,9 +20,8 @@ namespace WLanServerModule
         {
             ISettingRepository settingRepository = containerProvider.Resolve<ISettingRepository>();
             Contracts.Controllers.IController controller = containerProvider.Resolve<Contracts.Controllers.IController>();
-            // The (bool) cast throws if the stored value for "WLan aktiv" is not a boolean; false
-            // is passed as the default.
-            if ((bool)settingRepository.GetKey("WLan aktiv", false))
+            // GetKey gives the default false if "WLan aktiv" is missing or not a boolean.
+            if (Task.Run(() => settingRepository.GetKey<bool>("WLan aktiv", false)).Result)
             {
             }
         }

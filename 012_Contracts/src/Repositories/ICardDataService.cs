@@ -17,6 +17,7 @@ namespace Contracts.Repositories
         IUserRepository Users { get; set; }
         ISettingRepository Settings { get; set; }
         IBelegeExtendedRepository BelegeExtended { get; set; }
+        LiteDB.ILiteDatabase Database { get; }
 
         /// <summary>
         /// Returns the available payment methods.

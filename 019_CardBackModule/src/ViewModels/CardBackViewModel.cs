@@ -9,12 +9,9 @@ using Contracts.Services;
 using DomainClasses.Models;
 using iText.Forms;
 using iText.Forms.Fields;
-using iText.Kernel.Geom;
 using iText.Kernel.Pdf;
-using iText.Layout;
-using iText.Layout.Element;
-using iText.Layout.Properties;
 using LiteDB;
+using MongoDB.Entities;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Logging;
@@ -30,6 +27,7 @@ using System.Windows.Input;
 
 namespace CardBackModule.ViewModels
 {
+    using CardBackModule = global::CardBackModule;
     /// <summary>
     /// Handles taking back a value card. It reads the card and checks that it belongs to this
     /// operator. Operator cards then get a balance payout, a booking, a receipt and are unlinked
@@ -151,7 +149,7 @@ namespace CardBackModule.ViewModels
                     {
                     }
 
-                    var customer = cardService.Customers.GetCustomerByCard(cardNumber, false);
+                    var customer = await cardService.Customers.GetCustomerByCard(cardNumber, false);
                     Cardholders = customer.Name;
                     // The field already holds this value, so SetProperty raises nothing. The
                     // explicit RaisePropertyChanged refreshes the label.
@@ -224,7 +222,7 @@ namespace CardBackModule.ViewModels
                     data.BookingValue = data.PaymentValue ?? 0.00M;
                     data.Customer = customer;
                     data.Invoice = true;
-                    data.CardNumber = CardNumber;
+                    data.CardNumber = int.Parse(CardNumber);
                     data.CostType = "B";
                     // For the placeholder customer the name fields stay empty on the booking.
                     data.LastName = customer.Name == CardBackModule.Strings.SR.UNBEKANNT ? string.Empty : customer.LastName;
@@ -329,10 +327,9 @@ namespace CardBackModule.ViewModels
                 Zutritt = false,
                 Datum = $"{DateTime.Now:yyyy-MM-dd HH:mm:ss}"
             };
+            beleg.Nummer = (long)Task.Run(() => beleg.NextSequentialNumberAsync()).Result;
+            beleg.Beleg = beleg.Nummer.ToString();
             cardService.BelegeExtended.Insert(beleg);
-            // The Id exists only after Insert, so the number is taken from it afterwards.
-            beleg.Nummer = beleg.Id;
-            beleg.Beleg = beleg.Id.ToString();
 
             var path = $"{Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments)}\\{CardBackModule.Strings.SR.Belege}\\";
             if (!Directory.Exists(path)) { Directory.CreateDirectory(path); }
@@ -352,16 +349,16 @@ namespace CardBackModule.ViewModels
             form.GetField("txtPartnerID").SetValue(appController.LicenseKey);
             try
             {
-                form.GetField("txtPartner").SetValue(((Address)settingRepository.GetKey("Address")).Company1);
+                form.GetField("txtPartner").SetValue(Task.Run(() => settingRepository.GetKey<Address>("Address")).Result.Company1);
             }
             catch
             {
 
             }
             form.GetField("txtKostenart").SetValue(string.Empty);
-            // Padded to five digits. For example, Id 42 prints as "00042".
+            // Padded to five digits. For example, number 42 prints as "00042".
             form.GetField("txtBeleg").SetValue(beleg.Nummer.ToString().PadLeft(5,'0'));
-            form.GetField("txtCardNumber").SetValue(data.CardNumber);
+            form.GetField("txtCardNumber").SetValue(data.CardNumber.ToString());
             form.GetField("txtDatum").SetValue($"{DateTime.Now:dd.MM.yyyy HH:mm}");
             // PaymentValue is negative, so negating it gives the former card balance.
             form.GetField("txtValueBefore").SetValue($"{-data.PaymentValue:0.00 €}");

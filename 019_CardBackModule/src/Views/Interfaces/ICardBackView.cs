@@ -1,0 +1,5 @@
+using Contracts.Contents;
+
+namespace CardBackModule.Views.Interfaces;
+
+public interface ICardBackView : IView { }
