@@ -48,7 +48,10 @@ public partial class App : PrismApplication
             .AddModule<PrinterModule.PrinterModule>()
             .AddModule<ExcelToolsModule.ExcelModule>()
             .AddModule<BlacklistModule.BlacklistModule>()
-            .AddModule<CustomerBaseModule.CustomerBaseModule>();
+            .AddModule<CustomerBaseModule.CustomerBaseModule>()
+            .AddModule<CardBackModule.CardBackModule>()
+            .AddModule<SepaModule.SepaModule>()
+            .AddModule<WLanServerModule.WLanModule>();
     }
 
     protected override Window CreateShell() => Container.Resolve<MainWindow>();
