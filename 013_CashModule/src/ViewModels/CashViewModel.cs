@@ -31,7 +31,6 @@ public class CashViewModel : ExtendedViewModelBase, ICashViewModel
     private readonly IController appController;
     private readonly ICardDataService cardService;
     private readonly ISettingRepository settingRepository;
-    private readonly IReceipt receipt;
     private readonly IAuthenticationService authenticationService;
     private readonly IContainerProvider containerProvider;
     private IRegionManager scopedRegionManager;
@@ -45,14 +44,13 @@ public class CashViewModel : ExtendedViewModelBase, ICashViewModel
     private Payment selectedPayment;
 
     public CashViewModel(ICashView view, IRegionManager regionManager, IHeaderViewModel headerViewModel, IController appController, ICardDataService cardService,
-        ISettingRepository settingRepository, IReceipt receipt, IAuthenticationService authenticationService, IContainerProvider containerProvider)
+        ISettingRepository settingRepository, IAuthenticationService authenticationService, IContainerProvider containerProvider)
     {
         this.regionManager = regionManager;
         this.headerViewModel = headerViewModel;
         this.appController = appController;
         this.cardService = cardService;
         this.settingRepository = settingRepository;
-        this.receipt = receipt;
         this.authenticationService = authenticationService;
         this.containerProvider = containerProvider;
         Title = "Kasse";
@@ -190,7 +188,8 @@ public class CashViewModel : ExtendedViewModelBase, ICashViewModel
             };
             for (var i = 1; i <= 16; i++) typeof(Data).GetProperty($"Door{i}").SetValue(data, DoorLeserBytes.Contains((byte)i));
             cardService.Daten.Insert(data);
-            receipt.Create(data, new BelegeExtended { Wert = (long)(paid * 100), Datum = $"{data.BookingDate:yyyy-MM-dd HH:mm:ss}", Bonus = granted, OldBonus = Bonus, CurrentBonus = Bonus + granted }, granted != 0);
+            // A new receipt per booking: one Receipt keeps adding pages to its one document.
+            containerProvider.Resolve<IReceipt>().Create(data, new BelegeExtended { Wert = (long)(paid * 100), Datum = $"{data.BookingDate:yyyy-MM-dd HH:mm:ss}", Bonus = granted, OldBonus = Bonus, CurrentBonus = Bonus + granted }, granted != 0);
 
             CardValue = newValue;
             Bonus += granted;
