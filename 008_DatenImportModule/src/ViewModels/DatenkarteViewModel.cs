@@ -15,7 +15,6 @@ using System.Linq;
 using static System.Net.Mime.MediaTypeNames;
 using Contracts.Controllers;
 using Contracts.Helpers;
-using Contracts.Queries;
 using Contracts.Regions;
 using Contracts.Repositories;
 using Contracts.ContentServices.Import;

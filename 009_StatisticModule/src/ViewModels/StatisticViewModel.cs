@@ -324,7 +324,7 @@ namespace StatisticModule.ViewModels
             }
             if (!string.IsNullOrWhiteSpace(SelectionName))
             {
-                query = query.Where(t => t.Namen.Contains(SelectionName));
+                query = query.Where(t => t.FirstName.Contains(SelectionName) || t.LastName.Contains(SelectionName));
             }
             // The "Alle" entry inserted in FillProperties has ID "-1", so it skips this filter.
             // Any user ID that does not parse as an integer throws here.
@@ -369,17 +369,17 @@ namespace StatisticModule.ViewModels
         /// Matches any of the given codes, for example ["G", "H"] keeps both arrival and departure
         /// records.
         /// </summary>
-        private IMongoQueryable<Data> FilterByDataType(IMongoQueryable<Data> query, string[] dTypes)
+        private IQueryable<Data> FilterByDataType(IQueryable<Data> query, string[] dTypes)
         {
             return query.Where(t => dTypes.Contains(t.DataType));
         }
 
-        private static IMongoQueryable<Data> FilterByDataType(IMongoQueryable<Data> query, string dataType)
+        private static IQueryable<Data> FilterByDataType(IQueryable<Data> query, string dataType)
         {
             return query.Where(t => t.DataType == dataType);
         }
 
-        static IMongoQueryable<Data> GetSelectionCostTypeQuerty(IMongoQueryable<Data> query, string costType)
+        static IQueryable<Data> GetSelectionCostTypeQuerty(IQueryable<Data> query, string costType)
         {
             query = query.Where(t => t.CostType == costType);
             return query;
@@ -390,7 +390,7 @@ namespace StatisticModule.ViewModels
         /// For example, 2024 and "12" give 2024-12-01 inclusive to 2025-01-01 exclusive.
         /// SelectedMonth must parse as an integer from 1 to 12.
         /// </summary>
-        IMongoQueryable<Data> GetSelectionYearMonthQuery(IMongoQueryable<Data> query)
+        IQueryable<Data> GetSelectionYearMonthQuery(IQueryable<Data> query)
         {
             var from = new DateTime(SelectedYear, int.Parse(SelectedMonth), 1);
             // AddMonths rolls over the year, so December moves to January of the following year.
@@ -405,7 +405,7 @@ namespace StatisticModule.ViewModels
         /// exclusive, so the whole last day counts. For example, 5 to 5 gives 5 00:00 up to, but
         /// not including, 6 00:00.
         /// </summary>
-        IMongoQueryable<Data> GetSelectionDateQuery(IMongoQueryable<Data> query)
+        IQueryable<Data> GetSelectionDateQuery(IQueryable<Data> query)
         {
             query = _dataRepository.Daten.FindByCondition(t => t.BookingDate >= SelectedDate1 && t.BookingDate < SelectedDate2.AddDays(1));
 

@@ -1,4 +1,3 @@
-using DomainClasses.Models.BaseParts;
 using DomainClasses.Models;
 using System.Windows;
 using System.Windows.Controls;

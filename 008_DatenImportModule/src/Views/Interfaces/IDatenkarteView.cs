@@ -1,0 +1,5 @@
+using Contracts.Contents;
+
+namespace DatenImportModule.Views.Interfaces;
+
+public interface IDatenkarteView : IView { }

@@ -1,0 +1,5 @@
+using Contracts.Contents;
+
+namespace StatisticModule.Views.Interfaces;
+
+public interface IStatisticView : IView { }
