@@ -39,13 +39,19 @@ public partial class App : PrismApplication
     protected override void ConfigureModuleCatalog(IModuleCatalog moduleCatalog)
     {
         moduleCatalog.AddModule<DataLayer.DataLayerModule>()
+            .AddModule<AuthenticationService.AuthenticationModule>()
+            .AddModule<DebugService.DebugServiceModule>()
             .AddModule<TranslationService.TranslationModule>()
+            .AddModule<EmailService.EmailServiceModule>()
             .AddModule<SettingsModule.SettingsModule>()
             .AddModule<ConnectionCenter.ConnectionCenterModule>()
             .AddModule<PrinterModule.PrinterModule>()
             .AddModule<ExcelToolsModule.ExcelModule>()
             .AddModule<BlacklistModule.BlacklistModule>()
-            .AddModule<CustomerBaseModule.CustomerBaseModule>();
+            .AddModule<CustomerBaseModule.CustomerBaseModule>()
+            .AddModule<CardBackModule.CardBackModule>()
+            .AddModule<SepaModule.SepaModule>()
+            .AddModule<WLanServerModule.WLanModule>();
     }
 
     protected override Window CreateShell() => Container.Resolve<MainWindow>();
