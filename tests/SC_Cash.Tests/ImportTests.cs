@@ -1,17 +1,16 @@
-using Contracts.ContentServices.Authentication;
 using Contracts.Contents;
 using Contracts.Controllers;
 using Contracts.Events;
 using Contracts.Repositories;
-using Contracts.Services;
 using DataLayer;
 using DatenImportModule.ViewModels;
 using DatenImportModule.Views.Interfaces;
-using DebugService;
 using DomainClasses.Models;
 using Microsoft.Extensions.Configuration;
 using Prism.Events;
 using Prism.Ioc;
+using Prism.Logging;
+using Prism.Navigation.Regions;
 using Xunit;
 
 namespace SC_Cash.Tests;
@@ -24,18 +23,6 @@ public class ImportTests
 {
     class View : IDatenkarteView { public IViewModelFirst ViewModel { get; set; } }
 
-    class Auth : IAuthenticationService
-    {
-        public User CurrentUser { get; } = new() { ID = "7", UserName = "Kasse" };
-        public string User => CurrentUser.UserName;
-        public bool IsUserAuthenticated() => true;
-        public void SetUserByKey(string key) { }
-        public void SetUserByPin(string pin) { }
-        public void Logout() { }
-        public Task<bool> IsValidUser(string userName, string password) => Task.FromResult(true);
-        public bool IsUserAuthorized(string roleName) => true;
-    }
-
     readonly EventAggregator events = new();
     readonly ICardDataService data;
     readonly DatenkarteViewModel vm;
@@ -45,11 +32,9 @@ public class ImportTests
         var controller = new Controller(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string> { ["Kasse"] = "3" }).Build()) { LicenseKey = "12345678" };
         var c = new UnityContainerExtension();
         c.RegisterInstance<IController>(controller);
-        c.Register<IDebug, DebugMessage>();
         new DataLayerModule().RegisterTypes(c);
-        new DebugServiceModule().RegisterTypes(c);
         data = c.Resolve<ICardDataService>();
-        vm = new DatenkarteViewModel(new View(), null, null, data, controller, new Auth(), events) { CurrentResult = new() };
+        vm = new DatenkarteViewModel(new View(), null, null, data, controller, new AuthenticationService.Services.AuthenticationService(events, new RegionManager(), c, new DebugLogger()) { CurrentUser = new() { ID = "7" } }, events) { CurrentResult = new() };
         events.GetEvent<ReadDataEvent>().Subscribe((Action<string>)Delegate.CreateDelegate(typeof(Action<string>), vm, "TestInsertDataset"), ThreadOption.UIThread, true);
     }
 
