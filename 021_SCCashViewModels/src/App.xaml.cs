@@ -49,6 +49,8 @@ public partial class App : PrismApplication
             .AddModule<ExcelToolsModule.ExcelModule>()
             .AddModule<BlacklistModule.BlacklistModule>()
             .AddModule<CustomerBaseModule.CustomerBaseModule>()
+            .AddModule<DatenImportModule.ImportModule>()
+            .AddModule<StatisticModule.StatisticModule>()
             .AddModule<CardBackModule.CardBackModule>()
             .AddModule<SepaModule.SepaModule>()
             .AddModule<WLanServerModule.WLanModule>();
