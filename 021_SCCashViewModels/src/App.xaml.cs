@@ -51,6 +51,8 @@ public partial class App : PrismApplication
             .AddModule<CustomerBaseModule.CustomerBaseModule>()
             .AddModule<DatenImportModule.ImportModule>()
             .AddModule<StatisticModule.StatisticModule>()
+            .AddModule<CashModule.CashModule>()
+            .AddModule<BookingReceipt.BookingReceiptModule>()
             .AddModule<CardBackModule.CardBackModule>()
             .AddModule<SepaModule.SepaModule>()
             .AddModule<WLanServerModule.WLanModule>();
