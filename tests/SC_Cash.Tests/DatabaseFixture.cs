@@ -14,16 +14,19 @@ public sealed class DatabaseFixture : IDisposable
 
     public DatabaseFixture()
     {
+        server = StartStandIn("mongod", out var port);
+        Port = port;
+        DB.InitAsync("SC_Cash", "127.0.0.1", Port).GetAwaiter().GetResult();
+    }
+
+    /// <summary>Starts stubs/{name}/server.js on a free loopback port, given as its first argument.</summary>
+    public static Process StartStandIn(string name, out int port, params string[] args)
+    {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
-        Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
-        server = Process.Start(new ProcessStartInfo("node", $"\"{Path.Combine(RepositoryRoot, "stubs", "mongod", "server.js")}\" {Port}")
-        {
-            RedirectStandardOutput = true,
-            UseShellExecute = false
-        });
-        DB.InitAsync("SC_Cash", "127.0.0.1", Port).GetAwaiter().GetResult();
+        return Process.Start(new ProcessStartInfo("node", [Path.Combine(RepositoryRoot, "stubs", name, "server.js"), $"{port}", .. args]));
     }
 
     public int Port { get; }

@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using Contracts.Controllers;
 using Contracts.Services;
@@ -24,11 +23,8 @@ public sealed class SmtpFixture : IDisposable
 
     public SmtpFixture()
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        server = Process.Start(new ProcessStartInfo("node", [Path.Combine(DatabaseFixture.RepositoryRoot, "stubs", "smtp", "server.js"), $"{Port}", Mail, "sender@mail.example", "secret"]));
+        server = DatabaseFixture.StartStandIn("smtp", out var port, Mail, "sender@mail.example", "secret");
+        Port = port;
         for (var i = 0; i < 100; i++)
             try { new TcpClient("127.0.0.1", Port).Dispose(); return; } catch (SocketException) { Thread.Sleep(50); }
     }
