@@ -31,8 +31,8 @@ namespace DataLayer.Repositories
         public IBelegeExtendedRepository BelegeExtended { get; set; }
         private readonly IController appController;
         private ILiteDatabase database;
-        /// <summary>File storage of receipts: "Storage.db" in the storage folder (DbPath), opened shared on first use.</summary>
-        public ILiteDatabase Database => database ??= new LiteDatabase($"Filename={Path.Combine(Directory.CreateDirectory(appController.DbPath).FullName, "Storage.db")};Connection=shared");
+        /// <summary>File storage of receipts: "Storage.db" in the storage folder (setting "DbPath", else IController.DbPath), opened shared on first use.</summary>
+        public ILiteDatabase Database => database ??= new LiteDatabase($"Filename={Path.Combine(Directory.CreateDirectory(Task.Run(() => Settings.GetKey<string>("DbPath", appController.DbPath)).Result).FullName, "Storage.db")};Connection=shared");
 
 
         /// <summary>

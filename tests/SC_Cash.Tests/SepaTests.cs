@@ -29,9 +29,9 @@ public class SepaTests
         // The code reads BaseDirectory + "\Templates\blz_2013_09_09_txt.txt": on Linux that is one file name
         var blz = AppDomain.CurrentDomain.BaseDirectory + "\\Templates\\blz_2013_09_09_txt.txt";
         if (!File.Exists(blz)) File.Copy(Path.Combine(AppContext.BaseDirectory, "Templates", "blz_2013_09_09_txt.txt"), blz);
-        var controller = new Controller(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string> { ["Kasse"] = "17", ["Firma"] = "Golfanlage" }).Build());
-        controller.Address.Iban = "DE02100000000000000001";
-        controller.Address.Bic = "MARKDEF1100";
+        // The sender's address as the program's configuration gives it
+        var controller = new Controller(new ConfigurationBuilder().AddJsonFile(Path.Combine(DatabaseFixture.RepositoryRoot, "021_SCCashViewModels", "src", "appsettings.json"))
+            .AddInMemoryCollection(new Dictionary<string, string> { ["Kasse"] = "17" }).Build());
         var logger = new Logger();
         var c = new UnityContainerExtension();
         c.RegisterInstance<IController>(controller).RegisterInstance<ILoggerFacade>(logger);

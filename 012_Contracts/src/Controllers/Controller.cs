@@ -25,7 +25,9 @@ public class Controller : IController
             Street = configurationRoot[ConfigNames.Strasse],
             City = configurationRoot[ConfigNames.Stadt],
             Country = configurationRoot[ConfigNames.Land],
-            Email = configurationRoot[ConfigNames.Email]
+            Email = configurationRoot[ConfigNames.Email],
+            Iban = configurationRoot[nameof(Address.Iban)],
+            Bic = configurationRoot[nameof(Address.Bic)]
         };
         ReceiptPath = configurationRoot[nameof(ReceiptPath)];
         DbPath = configurationRoot["ConnectionStrings:Storage"];

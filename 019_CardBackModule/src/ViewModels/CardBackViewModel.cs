@@ -487,6 +487,7 @@ namespace CardBackModule.ViewModels
             }
             else
             {
+                Aggregator.GetEvent<ActionEvent>().Unsubscribe(ReactionToQuestionReceipt);
                 Aggregator.GetEvent<CardAttachedEvent>().Unsubscribe(CardIsertedAction());
                 Aggregator.GetEvent<CardEjectedEvent>().Unsubscribe(CardRemovedAction());
             }
