@@ -12,7 +12,7 @@ namespace ConnectionCenter
 {
     /// <summary>
     /// Card terminal over a PC/SC reader (ACR122 pseudo-APDUs, blocks of 16 bytes, sector trailers 3, 7, .. skipped).
-    /// Block 1 of every card = reversed text of tag(4) + country code(4) + licence key(8); tags K000 customer,
+    /// Block 1 of every card = reversed text of tag(4) + country code(4) + licence key(8); tags K000 customer (issued with the card, never written here),
     /// IP00/IT00 init (ball machine/door reader), DA00 data, UD00 date, OZ00 opening times. Blocks after it (D):
     /// K: 2 number(8) category(2) validity ddMMyy, 4 purse (cents, int32 + its complement), 5 lock byte (position 80).
     /// IP/IT: 2 reader, "FF FF", price1, min, price2-4 (hex), door/delete/data-store flags, SMS index; 4 pulse+pause+clock; 5 mobile number.
@@ -120,9 +120,9 @@ namespace ConnectionCenter
 
         public bool IdentifyCardTypeLadekarte(string ccacc) => Header().Substring(4) == ccacc;
 
+        /// <summary>Clears the customer data (number, category, validity, purse); block 1, the card's kind and licence, stays as issued.</summary>
         public bool WriteKundenkarte(string appControllerCountryCode, string appControllerLicenseKey, string cardNumber)
         {
-            WriteHeader("K000", appControllerCountryCode, appControllerLicenseKey);
             WriteText(D[0], cardNumber.PadLeft(8, '0') + "31" + "311299");
             WriteBoerse(D[1], 0);
             return WriteBlock(D[2], EmptyBlockBytes);

@@ -56,6 +56,8 @@ namespace Prism.Navigation.Regions
         public IRegionManager Add(object view, string viewName, bool createRegionManagerScope)
         {
             views.Add(view);
+            // A content region with nothing shown shows the view it is given
+            if (Host != null && active.Count == 0 && RegionHosts.IsContent(Host)) Activate(view);
             if (createRegionManagerScope) return new RegionManager(view);
             owner?.Added.Add(view);
             return owner;
@@ -137,6 +139,8 @@ namespace Prism.Navigation.Regions
             }
             return null;
         }
+
+        public static bool IsContent(object host) => host is ContentControl;
 
         public static void Show(object host, object view)
         {

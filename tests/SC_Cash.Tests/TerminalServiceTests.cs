@@ -21,6 +21,9 @@ public class TerminalServiceTests
 
     static string Rev(string s) => new(s.Reverse().ToArray());
 
+    // A customer card as issued for this licence: the program itself writes no licence onto a card
+    void IssuedCustomerCard() => t.WriteBlock(1, System.Text.Encoding.ASCII.GetBytes(Rev("K000004912345678")));
+
     [Fact]
     public async Task TerminalService_BlankCard()
     {
@@ -39,7 +42,8 @@ public class TerminalServiceTests
     public void TerminalService_CustomerCard()
     {
         t.WriteKundenkarte("0049", "12345678", "4711");
-        Assert.Equal("K000004912345678", Rev(t.ReadBlock(1).PadLeft(16, '0')));
+        Assert.False(t.IsKundenkarte("12345678", "0049"));
+        IssuedCustomerCard();
         Assert.True(t.IsKundenkarte("12345678", "0049"));
         Assert.True(t.GetCardData(out var nr, out var cat, out var error, out var valid, out var cent));
         Assert.Equal(("00004711", "31", false, "31 12 99", 0), (nr, cat, error, valid, cent));
@@ -82,7 +86,7 @@ public class TerminalServiceTests
     [Fact]
     public void TerminalService_Blacklist()
     {
-        t.WriteKundenkarte("0049", "12345678", "1");
+        IssuedCustomerCard();
         var list = Enumerable.Range(1, 84).Select(i => new BlacklistCard { CardNumber = (10000000 + i).ToString() });
         Assert.True(t.WriteBlacklist(list, 1));
         Assert.Equal("010084", t.ReadBlock(6));
