@@ -485,7 +485,7 @@ namespace DatenImportModule.ViewModels
         public IView View { get; set; }
 
         private int idx;
-        private SubscriptionToken? token;
+        private static SubscriptionToken? token;
         private String leser = "01";
         private String ausgelesen = "";
     }

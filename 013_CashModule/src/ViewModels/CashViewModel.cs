@@ -105,7 +105,10 @@ public class CashViewModel : ExtendedViewModelBase, ICashViewModel
         }
     }
 
-    public void CardInserted() => Application.Current.Dispatcher.InvokeAsync(ReadCard);
+    public void CardInserted()
+    {
+        if (IsActive) Application.Current.Dispatcher.InvokeAsync(ReadCard);
+    }
 
     public void CardRemoved() => Application.Current.Dispatcher.InvokeAsync(Clear);
 
@@ -153,9 +156,23 @@ public class CashViewModel : ExtendedViewModelBase, ICashViewModel
         return form.Status is 0 or 4 ? -1 : form.Status - 1;
     }
 
+    // Writes go only to the card that was read, while it is one of the program's own customer cards.
+    private bool IsReadCard()
+    {
+        var terminal = appController.TerminalService;
+        try
+        {
+            if (terminal.IsKundenkarte(appController.LicenseKey, appController.CountryCode) && terminal.GetCardData(out var number, out _, out _, out _, out _) && number == CardNumber) return true;
+        }
+        catch (Exception) { }
+        Clear();
+        headerViewModel.Message = "Unbekannte Karte";
+        return false;
+    }
+
     private async void Book()
     {
-        if (string.IsNullOrEmpty(CardNumber) || isReadOnly) return;
+        if (string.IsNullOrEmpty(CardNumber) || isReadOnly || !IsReadCard()) return;
         try
         {
             var terminal = appController.TerminalService;
@@ -216,7 +233,7 @@ public class CashViewModel : ExtendedViewModelBase, ICashViewModel
 
     private void OpenDoors()
     {
-        if (string.IsNullOrEmpty(CardNumber) || isReadOnly) return;
+        if (string.IsNullOrEmpty(CardNumber) || isReadOnly || !IsReadCard()) return;
         var window = new TuerleserWindow(settingRepository, SelectedIndexCardType) { BlockBytes = DoorLeserBytes, Owner = appController.MainContext };
         window.Set();
         // OK writes the ticked doors into DoorLeserBytes itself.
