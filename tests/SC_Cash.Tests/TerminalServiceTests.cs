@@ -7,7 +7,8 @@ using Xunit;
 
 namespace SC_Cash.Tests;
 
-// The terminal service on the virtual reader; each test starts with a blank card.
+// The terminal service on the virtual reader; each test starts with a blank card (the cash tests use the same card, hence one collection).
+[Collection("Database")]
 public class TerminalServiceTests
 {
     readonly EventAggregator events = new();

@@ -85,6 +85,13 @@ public class CashViewModel : ExtendedViewModelBase, ICashViewModel
 
     private static decimal Amount(string text) => decimal.TryParse(text, out var value) ? value : 0;
 
+    /// <summary>Why the amounts are not booked: a payment or a filled-in bonus that is not a number, or a negative payment the till does not allow.</summary>
+    private async Task<string> RefusalReason()
+    {
+        if (!decimal.TryParse(Payment, out var paid) || !string.IsNullOrWhiteSpace(BonusAmount) && !decimal.TryParse(BonusAmount, out _)) return "Betrag ist keine Zahl";
+        return paid < 0 && await settingRepository.GetKey<int>("NegativeBookingAllowed", 0) != 1 ? "Negative Buchung nicht erlaubt" : null;
+    }
+
     protected override void OnPropertyChanged(PropertyChangedEventArgs args)
     {
         base.OnPropertyChanged(args);
@@ -175,11 +182,17 @@ public class CashViewModel : ExtendedViewModelBase, ICashViewModel
         if (string.IsNullOrEmpty(CardNumber) || isReadOnly || !IsReadCard()) return;
         try
         {
+            if (await RefusalReason() is { } reason)
+            {
+                headerViewModel.Message = reason;
+                return;
+            }
             var terminal = appController.TerminalService;
             decimal paid = Amount(Payment), granted = Amount(BonusAmount), newValue = NewCardValue;
             var validTill = Validity ?? new DateTime(2099, 12, 31);
             terminal.WriteBoerse(4, (int)(newValue * 100));
             terminal.WriteCategoryValidity(SelectedIndexCardType, validTill);
+            terminal.WriteBlock(DoorBlock, DoorLeserBytes);
 
             var data = new Data
             {
