@@ -51,6 +51,16 @@ public class SettingRepository : ISettingRepository
     /// </summary>
     public async void SetKey<T>(string key, T value)
     {
+        // One save at a time, in the order of the calls: two overlapping first saves would each insert the key
+        await OneSaveAtATime.WaitAsync();
+        try { await SaveKey(key, value); }
+        finally { OneSaveAtATime.Release(); }
+    }
+
+    private static readonly SemaphoreSlim OneSaveAtATime = new(1, 1);
+
+    private async Task SaveKey<T>(string key, T value)
+    {
         await SetKeyDebug<T>(key, value);
         int? nodeId = appController.Kasse;
         // This must match the scope rule in GetKey, or a value written here is not found there.

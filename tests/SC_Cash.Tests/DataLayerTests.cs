@@ -166,6 +166,32 @@ public class DataLayerTests
         Assert.Equal(0m, await daten.GetCurrentBonus("7500009"));
     }
 
+    // The statistic's name filter takes the name as the grid shows it
+    [Fact]
+    public async Task BookingsAreFoundByTheNameAsShown()
+    {
+        var daten = Container().Resolve<IDataRepository>();
+        foreach (var (card, first, last) in new[] { (7700001, "Hans", "Meier"), (7700002, "Eva", "Meier"), (7700003, "Hans", "Müller") })
+            await new Data { CardNumber = card, FirstName = first, LastName = last }.SaveAsync();
+        int[] Found(string name) => [.. daten.FindAll().Where(t => t.CardNumber > 7700000 && t.CardNumber < 7700004).Where(t => t.Namen.Contains(name)).ToList().Select(t => t.CardNumber).Order()];
+        Assert.Equal([7700001], Found("Hans Meier"));
+        Assert.Equal([7700001, 7700002], Found("Meier"));
+    }
+
+    // Two overlapping first saves of one key for one till, as the init card screen makes them
+    [Fact]
+    public async Task OverlappingSavesOfANewKeyLeaveOneSettingWithTheLastValue()
+    {
+        var tills = Enumerable.Range(1601, 20).Select(k => Container(k).Resolve<ISettingRepository>()).ToList();
+        foreach (var till in tills)
+        {
+            till.SetKey("SMSIndex", 1);
+            till.SetKey("SMSIndex", 2);
+        }
+        foreach (var till in tills) await Eventually(2, () => till.GetKey<int>("SMSIndex", 0));
+        Assert.All(Enumerable.Range(1601, 20), k => Assert.Single(DB.Collection<Setting>().AsQueryable().Where(t => t.Key == "SMSIndex" && t.CashNumber == k).ToList()));
+    }
+
     [Fact]
     public async Task ReceiptAndInvoiceNumbersAreDatedAndDistinct()
     {

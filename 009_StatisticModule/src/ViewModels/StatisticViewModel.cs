@@ -324,7 +324,7 @@ namespace StatisticModule.ViewModels
             }
             if (!string.IsNullOrWhiteSpace(SelectionName))
             {
-                query = query.Where(t => t.FirstName.Contains(SelectionName) || t.LastName.Contains(SelectionName));
+                query = query.Where(t => t.Namen.Contains(SelectionName));
             }
             // The "Alle" entry inserted in FillProperties has ID "-1", so it skips this filter.
             // Any user ID that does not parse as an integer throws here.

@@ -173,6 +173,8 @@ namespace BlacklistModule.ViewModels
     {
       var b = new BlacklistCard()
       {
+        // A card blocked again keeps its one entry, which takes the new reason and reporter
+        ID = blackCardRepository.FindByCondition(t => t.CardNumber == card).FirstOrDefault()?.ID,
         ByUser = authenticationService.CurrentUser,
         Date = DateTime.Now,
         CardNumber = card,

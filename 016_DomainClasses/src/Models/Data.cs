@@ -40,6 +40,7 @@ namespace DomainClasses.Models
         public bool Invoice { get; set; }
         public long InvoiceNumber { get; set; }
         public string LastName { get; set; }
+        [BsonElement]
         public string Namen => (FirstName + " " + LastName).Trim();
         public decimal? OldValue { get; set; }
         public decimal? NewCardValue { get; set; }
