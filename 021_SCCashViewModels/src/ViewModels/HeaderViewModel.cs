@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
+using Contracts.ContentServices.Authentication;
 using Contracts.Contents;
 using Contracts.Events;
 using Prism.Commands;
@@ -10,7 +11,7 @@ using SC_Cash.Views;
 namespace SC_Cash.ViewModels;
 
 /// <summary>
-/// The header of one screen: message, busy flag, signed-in user; its yes/no answer goes out as ActionEvent.
+/// The header of one screen: message, busy flag, signed-in user (the one signed in when it is made, then each UserChangedEvent); its yes/no answer goes out as ActionEvent.
 /// </summary>
 public class HeaderViewModel : BindableBase, IHeaderViewModel
 {
@@ -21,9 +22,10 @@ public class HeaderViewModel : BindableBase, IHeaderViewModel
     private bool actionVisible;
     private Thickness padding;
 
-    public HeaderViewModel(HeaderView view, IEventAggregator eventAggregator)
+    public HeaderViewModel(HeaderView view, IEventAggregator eventAggregator, IAuthenticationService authenticationService)
     {
         this.eventAggregator = eventAggregator;
+        currentUserName = authenticationService.User;
         eventAggregator.GetEvent<UserChangedEvent>().Subscribe(SetUser);
         YesCommand = new DelegateCommand(() => Answer(true));
         NoCommand = new DelegateCommand(() => Answer(false));
