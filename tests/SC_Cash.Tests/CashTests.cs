@@ -88,12 +88,13 @@ public class CashTests
         vm.DoorLeserBytes = [255, 255, 255, 255, 255, 255, 255, 255, 255, 255, 6, 5, 4, 3, 2, 1];
         vm.Payment = (-5m).ToString();
         vm.BookCommand.Execute(null);
-        for (var i = 0; i < 100 && receipts.Created.Count == 0; i++) await Task.Delay(20);
+        List<Data> Rows() => cardService.Daten.FindByCondition(t => t.CardNumber == 7600001).ToList();
+        for (var i = 0; i < 100 && (Rows().Count == 0 || vm.CardValue != 29.84m); i++) await Task.Delay(20);
 
         terminal.GetCardData(out _, out var category, out var error, out _, out var cent);
         Assert.Equal(("01", false, 2984), (category, error, cent));
         Assert.Equal(vm.DoorLeserBytes, terminal.ReadBlockBytes(6));
-        var row = Assert.Single(cardService.Daten.FindByCondition(t => t.CardNumber == 7600001).ToList());
+        var row = Assert.Single(Rows());
         Assert.Equal((-5m, 29.84m, "7"), (row.PaymentValue, row.NewCardValue, row.User.ID));
         Assert.Equal(new[] { true, true, true, true, true, true, false }, Enumerable.Range(1, 7).Select(d => (bool)typeof(Data).GetProperty($"Door{d}").GetValue(row)));
         Assert.Equal(row.BelegNummer, Assert.Single(receipts.Created).BelegNummer);
