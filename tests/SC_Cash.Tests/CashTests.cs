@@ -69,9 +69,9 @@ public class CashTests
         var authentication = new AuthenticationService.Services.AuthenticationService(new EventAggregator(), new MainContent(), c, new DebugLogger()) { CurrentUser = new() { ID = "7" } };
         vm = new CashViewModel(new View(), new MainContent(), null, controller, cardService, c.Resolve<ISettingRepository>(), authentication, c);
         // A customer card as issued for this licence, with 34.84 € on it, read as a member's card
-        for (int b = 1; b < 64; b++) terminal.WriteBlock(b, terminal.EmptyBlockBytes);
+        TerminalServiceTests.BlankCard(terminal);
         terminal.WriteKundenkarte("0049", "12345678", "7600001");
-        terminal.WriteBlock(1, System.Text.Encoding.ASCII.GetBytes(new string("K000004912345678".Reverse().ToArray())));
+        TerminalServiceTests.IssuedCustomerCard(terminal);
         terminal.WriteBoerse(4, 3484);
         (vm.CardNumber, vm.CardValue, vm.Validity, vm.SelectedIndexCardType) = ("07600001", 34.84m, new DateTime(2099, 12, 31), 1);
     }

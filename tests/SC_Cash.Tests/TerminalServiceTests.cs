@@ -17,13 +17,18 @@ public class TerminalServiceTests
     public TerminalServiceTests()
     {
         t = new TerminalService(new ContextFactory(), events);
+        BlankCard(t);
+    }
+
+    internal static void BlankCard(TerminalService t)
+    {
         for (int b = 1; b < 64; b++) t.WriteBlock(b, t.EmptyBlockBytes);
     }
 
     static string Rev(string s) => new(s.Reverse().ToArray());
 
     // A customer card as issued for this licence: the program itself writes no licence onto a card
-    void IssuedCustomerCard() => t.WriteBlock(1, System.Text.Encoding.ASCII.GetBytes(Rev("K000004912345678")));
+    internal static void IssuedCustomerCard(TerminalService t) => t.WriteBlock(1, System.Text.Encoding.ASCII.GetBytes(Rev("K000004912345678")));
 
     [Fact]
     public async Task TerminalService_BlankCard()
@@ -44,7 +49,7 @@ public class TerminalServiceTests
     {
         t.WriteKundenkarte("0049", "12345678", "4711");
         Assert.False(t.IsKundenkarte("12345678", "0049"));
-        IssuedCustomerCard();
+        IssuedCustomerCard(t);
         Assert.True(t.IsKundenkarte("12345678", "0049"));
         Assert.True(t.GetCardData(out var nr, out var cat, out var error, out var valid, out var cent));
         Assert.Equal(("00004711", "31", false, "31 12 99", 0), (nr, cat, error, valid, cent));
@@ -87,7 +92,7 @@ public class TerminalServiceTests
     [Fact]
     public void TerminalService_Blacklist()
     {
-        IssuedCustomerCard();
+        IssuedCustomerCard(t);
         var list = Enumerable.Range(1, 84).Select(i => new BlacklistCard { CardNumber = (10000000 + i).ToString() });
         Assert.True(t.WriteBlacklist(list, 1));
         Assert.Equal("010084", t.ReadBlock(6));
