@@ -1,3 +1,4 @@
+using Contracts.Controllers;
 using Contracts.Repositories;
 using DomainClasses.Models;
 using MongoDB.Driver;
@@ -14,9 +15,11 @@ namespace DataLayer.Repositories;
 public class UserRepository : IUserRepository
 {
     private readonly IMongoCollection<User> collection;
+    private readonly IController appController;
 
-    public UserRepository()
+    public UserRepository(IController appController)
     {
+        this.appController = appController;
         collection = DB.Collection<User>();   
     }
 
@@ -54,8 +57,8 @@ public class UserRepository : IUserRepository
 
     /// <summary>
     /// When fewer than three users exist, seeds the Admin, Service and Standardnutzer accounts with
-    /// fixed IDs "1", "2" and "3". Each one is created only if its lookup finds nothing. All users
-    /// are then returned, ordered by ID.
+    /// fixed IDs "1", "2" and "3" (the Service password is the configuration's "ServicePassword"). Each
+    /// one is created only if its lookup finds nothing. All users are then returned, ordered by ID.
     /// </summary>
     public async Task<List<User>> GetActiveUsers()
     {
@@ -78,7 +81,7 @@ public class UserRepository : IUserRepository
             {
                 var ser = new User()
                 {
-                    Password = "AABBCCDD",
+                    Password = appController.ConfigurationRoot["ServicePassword"],
                     Roles = ["AdminRole"],
                     UserName = "Service",
                     ID = "2"

@@ -21,7 +21,7 @@ public class DataLayerTests
     private static UnityContainerExtension Container(int kasse = 1)
     {
         var c = new UnityContainerExtension();
-        c.RegisterInstance<IController>(new Controller(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string> { ["Kasse"] = kasse.ToString() }).Build()));
+        c.RegisterInstance<IController>(new Controller(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string> { ["Kasse"] = kasse.ToString(), ["ServicePassword"] = "Dienst123" }).Build()));
         c.Register<IDebug, DebugMessage>();
         new DataLayerModule().RegisterTypes(c);
         new DebugServiceModule().RegisterTypes(c);
@@ -101,7 +101,7 @@ public class DataLayerTests
         var seeded = await users.GetActiveUsers();
         Assert.Equal(new[] { "Admin", "Service", "Standardnutzer" }, seeded.Select(t => t.UserName));
         Assert.Equal(new[] { "AdminRole", "AdminRole", "UserRole" }, seeded.Select(t => t.Roles.Single()));
-        Assert.Equal("AABBCCDD", seeded[1].Password);
+        Assert.Equal("Dienst123", seeded[1].Password); // the configuration's, none in the code
         Assert.Null(users.GetStandardUserPassword());
         Assert.True(users.SaveNewPasswordFromUser(seeded[2], "Neu12345"));
         Assert.Equal("Neu12345", users.GetStandardUserPassword());
