@@ -39,9 +39,10 @@ namespace DataLayer.Repositories
 
         /// <summary>
         /// CustomerId 0 means a new customer, which receives the next sequence number, e.g. 42 if
-        /// 41 was the last issued.
+        /// 41 was the last issued; it is set and saved when the returned task ends.
         /// </summary>
-        public async void Update(Customer entity)
+        void IRepositoryBase<Customer>.Update(Customer entity) => Update(entity);
+        public async Task Update(Customer entity)
         {
             if (entity.CustomerId == 0)
             {
@@ -56,7 +57,8 @@ namespace DataLayer.Repositories
         public async void Delete (Customer entity)
         {
             var customer = await DB.Find<Customer>().MatchID(entity.ID).ExecuteSingleAsync();
-            await customer.DeleteAsync();
+            if (customer != null)
+                await customer.DeleteAsync();
         }
         /// <summary>
         /// For -1, the placeholder is created first if it is missing, so the lookup then finds it.

@@ -112,7 +112,7 @@ public class SettingRepository : ISettingRepository
     /// <summary>
     /// Reads a setting using the same per-register scope as SetKey, where "Language" is shared.
     /// When nothing is stored and a default is given, the default is returned. Any exception during
-    /// the lookup or the cast also falls back to defaultValue.
+    /// the lookup or the cast also falls back to defaultValue, or to default(T) when none is given.
     /// </summary>
     public async Task<T> GetKey<T>(string key, object defaultValue = null)
     {
@@ -134,7 +134,7 @@ public class SettingRepository : ISettingRepository
         catch (Exception)
         {
 
-            return (T)defaultValue;
+            return (T)(defaultValue ?? default(T));
         }
 
     }

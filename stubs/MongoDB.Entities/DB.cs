@@ -94,7 +94,7 @@ public class Find<T> where T : IEntity
 
     public Find<T> MatchID(string id)
     {
-        filter &= new BsonDocument("_id", id);
+        filter &= new BsonDocument("_id", BsonValue.Create(id));
         return this;
     }
 

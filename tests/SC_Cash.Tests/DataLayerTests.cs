@@ -51,6 +51,7 @@ public class DataLayerTests
         till1.SetKey("DL Preis", 3m);
         await Eventually(3m, () => till1.GetKey<decimal>("DL Preis", 0m));
         Assert.Equal(7m, await till1.GetKey<decimal>("DL fehlt", 7m));
+        Assert.Equal(0, await till1.GetKey<int>("DL fehlt"));
     }
 
     [Fact]
@@ -76,6 +77,20 @@ public class DataLayerTests
         await Eventually(first.CustomerId + 1, () => Task.FromResult(customers.FindByCondition(t => t.LastName == "DL-Neu" && t.FirstName == "Zwei").Select(t => t.CustomerId).FirstOrDefault()));
         Assert.True(first.CustomerId > 0);
         Assert.True(first.IsEmail);
+    }
+
+    [Fact]
+    public async Task ANewCustomerHasItsIdWhenTheUpdateEndsAndADeletedOneIsDeletedOnce()
+    {
+        var customers = Container().Resolve<ICustomerRepository>();
+        var drei = new Customer("DL-Weg", "Drei");
+        await customers.Update(drei);
+        Assert.True(drei.CustomerId > 0);
+        Assert.Equal(drei.CustomerId, customers.FindByCondition(t => t.LastName == "DL-Weg").Single().CustomerId);
+        customers.Delete(drei);
+        await Eventually(0, () => Task.FromResult(customers.FindByCondition(t => t.LastName == "DL-Weg").Count()));
+        customers.Delete(drei);
+        customers.Delete(new Customer("DL-Weg", "Nie"));
     }
 
     [Fact]

@@ -63,6 +63,16 @@ public class ImportTests
         Assert.Contains(vm.CurrentResult, r => r.CardNumber == card);
     }
 
+    // A line of the two-record layout too short to carry a reader and read-out time is passed over
+    [Fact]
+    public async Task AShortLineInTheTwoRecordLayoutIsPassedOver()
+    {
+        events.GetEvent<ReadDataEvent>().Publish("01 02 03 04 54 00");
+        events.GetEvent<ReadDataEvent>().Publish("45 09 03 01 05 00 54 00 15 08 03 01 04 00 54 00");
+
+        Assert.Equal("01", Assert.Single(await Stored(540005, 1)).Terminal);
+    }
+
     [Fact]
     public async Task ReadingTheSameRecordAgainIsListedAsDuplicateAndNotStored()
     {

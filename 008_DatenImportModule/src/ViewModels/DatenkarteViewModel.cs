@@ -185,8 +185,8 @@ namespace DatenImportModule.ViewModels
                         var customer = await cardService.Customers.GetCustomerByCard(row.CardNumber.ToString().PadLeft(8, '0'), true);
                         row.Customer = customer;
                         // A customer named "UNBEKANNT" gets empty first and last names.
-                        row.FirstName = (customer != null && customer.Name == "UNBEKANNT") ? string.Empty : customer.FirstName;
-                        row.LastName = (customer != null && customer.Name == "UNBEKANNT") ? string.Empty : customer.LastName;
+                        row.FirstName = (customer != null && customer.Name == "UNBEKANNT") ? string.Empty : customer?.FirstName;
+                        row.LastName = (customer != null && customer.Name == "UNBEKANNT") ? string.Empty : customer?.LastName;
                         row.Terminal = appcontroller.LicenseKey;
                         row.User = authenticationService.CurrentUser;
                         // A row already stored is not saved again but is still listed, marked "
@@ -242,8 +242,8 @@ namespace DatenImportModule.ViewModels
                             row.DataType = "H";
                             var customer = await cardService.Customers.GetCustomerByCard(row.CardNumber.ToString().PadLeft(8, '0'), true);
                             row.Customer = customer;
-                            row.FirstName = (customer != null && customer.Name == "UNBEKANNT") ? string.Empty : customer.FirstName;
-                            row.LastName = (customer != null && customer.Name == "UNBEKANNT") ? string.Empty : customer.LastName;
+                            row.FirstName = (customer != null && customer.Name == "UNBEKANNT") ? string.Empty : customer?.FirstName;
+                            row.LastName = (customer != null && customer.Name == "UNBEKANNT") ? string.Empty : customer?.LastName;
                             // Reader and read-out time come from the last message that failed to
                             // parse in this layout; before that they are "01" and empty.
                             row.Terminal = leser;
@@ -267,9 +267,13 @@ namespace DatenImportModule.ViewModels
                     {
                         Debug.WriteLine(ex);
                         // A message that does not parse as two records gives the reader from token
-                        // 2 and the read-out time from tokens 4 to 9 for the records that follow.
-                        leser = arrRev[2];
-                        ausgelesen = $"{arrRev[4]}-{arrRev[5]}-{arrRev[6]} {arrRev[7]}:{arrRev[8]}:{arrRev[9]}";
+                        // 2 and the read-out time from tokens 4 to 9 for the records that follow;
+                        // one with fewer than ten tokens changes neither.
+                        if (arrRev.Count > 9)
+                        {
+                            leser = arrRev[2];
+                            ausgelesen = $"{arrRev[4]}-{arrRev[5]}-{arrRev[6]} {arrRev[7]}:{arrRev[8]}:{arrRev[9]}";
+                        }
                     }
                 }
             }

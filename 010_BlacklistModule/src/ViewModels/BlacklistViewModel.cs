@@ -132,11 +132,9 @@ namespace BlacklistModule.ViewModels
     private async void ExecuteLockCommand()
     {
       headerViewModel.IsBusy = true;
-      // The outer test does not parse the number, so an eight-character non-numeric entry with all
-      // fields filled passes the length check and is caught only by the inner TryParse for the
-      // message choice.
+      // The number must parse as unlocking requires; the inner TryParse picks the message.
       if (string.IsNullOrWhiteSpace(CardNumber) || string.IsNullOrWhiteSpace(ClosedReason) ||
-        string.IsNullOrWhiteSpace(ClosedBy) || CardNumber.Length != 8)          
+        string.IsNullOrWhiteSpace(ClosedBy) || CardNumber.Length != 8 || !int.TryParse(CardNumber, out _))          
       {
         if (string.IsNullOrWhiteSpace(CardNumber) || CardNumber.Length != 8 || !int.TryParse(CardNumber, out _))
           MessageBox.Show(Strings.SR.ResourceManager.GetString("Die Karten-Nr. muss 8-stellig sein", Thread.CurrentThread.CurrentUICulture), string.Empty, MessageBoxButton.OK, MessageBoxImage.Information);
@@ -235,7 +233,7 @@ namespace BlacklistModule.ViewModels
       // Clearing the entry lifts the block on the customer's card; the blacklist row itself is
       // removed by DeleteBlacklistCard.
       ccard.BlacklistEntry = null!;
-      customerRepository.Update(customer!);
+      await customerRepository.Update(customer!);
 
       return await Task.FromResult(true);
     }
@@ -259,15 +257,15 @@ namespace BlacklistModule.ViewModels
           Validity = new DateTime(2099, 12, 31)
         };
 
-        // The new Card is built but never attached to customer.Cards, so this update saves the
-        // customer unchanged and the block exists only in the blacklist card store.
-        customerRepository.Update(customer!);
+        // The new Card is attached to customer.Cards, so the block is recorded on the customer too.
+        customer!.Cards.Add(ccard);
+        await customerRepository.Update(customer!);
 
         return await Task.FromResult(false);
       }
 
       ccard.BlacklistEntry = b!;
-      customerRepository.Update(customer!);
+      await customerRepository.Update(customer!);
 
       return await Task.FromResult(true);
     }
@@ -306,7 +304,7 @@ namespace BlacklistModule.ViewModels
         headerViewModel.Message = string.Empty;
         headerViewModel.IsBusy = false;
       }
-      catch (AggregateException)
+      catch (Exception)
       {
         headerViewModel.Message = Strings.SR.ResourceManager.GetString("Vorgang abgebrochen", Thread.CurrentThread.CurrentUICulture);
         headerViewModel.IsBusy = false;

@@ -11,6 +11,10 @@ namespace Contracts.Repositories
     {
         Task<Customer> FindById(int customerId);
         /// <summary>
+        /// Awaitable, so a new customer's CustomerId is known once it ends.
+        /// </summary>
+        new Task Update(Customer entity);
+        /// <summary>
         /// The store flag defaults to false when callers leave it out.
         /// </summary>
         Task<Customer> GetCustomerByCard(string cardNumber, bool store = false);
