@@ -24,8 +24,8 @@ public class ConverterBindableBinding : MarkupExtension
     public Binding ConverterBinding { get; set; }
 
     /// <summary>
-    /// Slot 0 is Binding, slot 1 is ConverterParameterBinding and the optional slot 2 is
-    /// ConverterBinding. MultiValueConverterAdapter reads them by these positions, so the order
+    /// Slot 0 is Binding, the optional slot 1 is ConverterParameterBinding and the optional slot 2
+    /// is ConverterBinding. MultiValueConverterAdapter reads them by these positions, so the order
     /// must stay.
     /// </summary>
     public override object ProvideValue(IServiceProvider serviceProvider)
@@ -33,7 +33,8 @@ public class ConverterBindableBinding : MarkupExtension
         var multiBinding = new MultiBinding();
 
         multiBinding.Bindings.Add(Binding);
-        multiBinding.Bindings.Add(ConverterParameterBinding);
+        if (ConverterParameterBinding != null)
+            multiBinding.Bindings.Add(ConverterParameterBinding);
         if (ConverterBinding != null)
             multiBinding.Bindings.Add(ConverterBinding);
 

@@ -42,9 +42,9 @@ public class LocExtension : MarkupExtension
     {
         object targetObject = (serviceProvider as IProvideValueTarget)?.TargetObject;
 
-        if(targetObject?.GetType().Name== "SharedDp") //If the mark-up extended is called from a control template, return
+        if(targetObject?.GetType().Name== "SharedDp") //If the mark-up extended is called from a control template, return itself to be evaluated per control
         {
-            return targetObject;
+            return this;
         }
 
         //generate binding path

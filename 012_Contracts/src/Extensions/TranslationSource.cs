@@ -61,7 +61,7 @@ public class TranslationSource : INotifyPropertyChanged
         get => language;
         set
         {
-            if (language != null)
+            if (value != null)
             {
                 language = value;
                 var cultureInfo = new System.Globalization.CultureInfo(value);

@@ -7,7 +7,7 @@ public static class ViewsHelper
 {
     public static void DeactivateActiveViews(this IRegion region)
     {
-        foreach (var view in region.ActiveViews)
+        foreach (var view in region.ActiveViews.ToArray())
         {
             region.Deactivate(view);
         }
@@ -18,7 +18,7 @@ public static class ViewsHelper
     /// </summary>
     public static void DeactivateActiveView<T>(this IRegion region)
     {
-        foreach (IView view in region.ActiveViews)
+        foreach (IView view in region.ActiveViews.ToArray())
         {
             if (view is T)
                 region.Deactivate(view);

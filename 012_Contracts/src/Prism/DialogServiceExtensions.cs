@@ -13,12 +13,12 @@ public static class DialogServiceExtensions
         if (dialogService == null) return;
 
         // The dialog name must match a registered dialog. The message is passed in query form, as
-        // "message=...".
-        dialogService.ShowDialog("NotificationDialogView", new DialogParameters($"message={message}"), callBack);
+        // "message=...", escaped so that '&', '%' and '=' stay in the text.
+        dialogService.ShowDialog("NotificationDialogView", new DialogParameters($"message={Uri.EscapeDataString(message)}"), callBack);
     }
 
     public static void ShowConfirmation(this IDialogService dialogService, string message, Action<IDialogResult> callBack)
     {
-        dialogService.ShowDialog("ConfirmationDialogView", new DialogParameters($"message={message}"), callBack);
+        dialogService.ShowDialog("ConfirmationDialogView", new DialogParameters($"message={Uri.EscapeDataString(message)}"), callBack);
     }
 }
