@@ -233,11 +233,12 @@ namespace CardBackModule.ViewModels
                     data.BookingValue = -decimal.Parse(Payment);
                     data.NewCardValue = new decimal?(0.00M);
                     data.User = authenticationService.CurrentUser;
-                    // Order: store the booking, clear the card, write the receipt, then unlink the
-                    // card. The receipt reads the booked values from data.
+                    // Order: clear the card, store the booking, write the receipt, then unlink the
+                    // card. A failed card write stops here, so nothing is booked for a card that keeps
+                    // its balance. The receipt reads the booked values from data.
+                    BackExecute();
                     cardService.Daten.Insert(data);
 
-                    BackExecute();
                     CreateBeleg(data);
 
                     if (customer?.Cards != null)
@@ -385,18 +386,12 @@ namespace CardBackModule.ViewModels
         }
 
         /// <summary>
-        /// Writes to the card through the terminal. Errors are swallowed, so the calling flow
-        /// continues either way.
+        /// Writes to the card through the terminal. A failed write throws to the calling flow,
+        /// which then books nothing and reports no completed return.
         /// </summary>
         private void BackExecute()
         {
-            try
-            {
-                terminalService.WriteKundenkarte(appController.CountryCode, appController.LicenseKey, cardNumber);
-            }
-            catch (Exception)
-            {
-            }
+            terminalService.WriteKundenkarte(appController.CountryCode, appController.LicenseKey, cardNumber);
         }
 
         private string GetCardLicenseData()
