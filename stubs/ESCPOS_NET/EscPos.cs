@@ -3,11 +3,13 @@ using System.Text;
 
 namespace ESCPOS_NET
 {
-    public class SerialPrinter
+    // Like a serial port, the file is opened by the constructor and held by this printer alone until Dispose
+    public class SerialPrinter : IDisposable
     {
-        readonly string portName;
-        public SerialPrinter(string portName, int baudRate) => this.portName = portName;
-        public void Write(byte[] bytes) => System.IO.File.AppendAllBytes(portName, bytes);
+        readonly System.IO.FileStream port;
+        public SerialPrinter(string portName, int baudRate) => port = new(portName, System.IO.FileMode.Append, System.IO.FileAccess.Write, System.IO.FileShare.None);
+        public void Write(byte[] bytes) { port.Write(bytes); port.Flush(); }
+        public void Dispose() => port.Dispose();
     }
 }
 

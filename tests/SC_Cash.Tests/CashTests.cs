@@ -32,7 +32,7 @@ public class CashTests
     class Receipts : IReceipt, IShowReceiptViewModel
     {
         public List<Data> Created = [];
-        public void Create(Data data, BelegeExtended belegeExtended, bool extended = false) => Created.Add(data);
+        public Task Create(Data data, BelegeExtended belegeExtended, bool extended = false) { Created.Add(data); return Task.CompletedTask; }
         public string Text { get; set; }
         public IView View { get; set; }
     }

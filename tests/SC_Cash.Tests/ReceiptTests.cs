@@ -52,8 +52,7 @@ public class ReceiptTests
         Environment.SetEnvironmentVariable("HOME", dir);
         try
         {
-            new Receipt(controller, null, new SettingRepository(controller)).Create(data, beleg, extended);
-            for (var i = 0; i < 200 && !Printed().EndsWith("\u001dV\0"); i++) await Task.Delay(50);
+            await new Receipt(controller, null, new SettingRepository(controller)).Create(data, beleg, extended);
         }
         finally
         {
@@ -74,5 +73,35 @@ public class ReceiptTests
         File.Delete(beleg.Beleg);
         Directory.Delete(documents + "\\Belege\\");
         Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public async Task Create_ReleasesThePrinterAndHandsAFailureToTheCaller()
+    {
+        const int kasse = 10;
+        var dir = Directory.CreateTempSubdirectory().FullName;
+        Directory.CreateDirectory(Path.Combine(dir, "Documents"));
+        var printer = Path.Combine(dir, "COM9");
+        var controller = new Controller(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string> { ["Kasse"] = $"{kasse}" }).Build());
+        await new Setting { Key = "BonPrinter", Value = printer, CashNumber = kasse }.SaveAsync();
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "Images", "Logo-SystemCard.png"), AppContext.BaseDirectory + "\\Images\\Logo-SystemCard.png", true);
+        Task Create() => new Receipt(controller, null, new SettingRepository(controller)).Create(new Data { CardNumber = 4712, PaymentValue = 20m }, new BelegeExtended());
+        var home = Environment.GetEnvironmentVariable("HOME");
+        Environment.SetEnvironmentVariable("HOME", dir);
+        try
+        {
+            // the second receipt opens the port the first one used
+            await Create();
+            await Create();
+            Assert.Equal(2, Regex.Matches(Encoding.GetEncoding(858).GetString(File.ReadAllBytes(printer)), "Buchungsbeleg\n").Count);
+
+            await new Setting { Key = "Baudrate", Value = "schnell", CashNumber = kasse }.SaveAsync();
+            await Assert.ThrowsAsync<FormatException>(Create);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("HOME", home);
+            Directory.Delete(dir, true);
+        }
     }
 }

@@ -218,14 +218,16 @@ public class CashViewModel : ExtendedViewModelBase, ICashViewModel
             };
             for (var i = 1; i <= 16; i++) typeof(Data).GetProperty($"Door{i}").SetValue(data, DoorLeserBytes.Contains((byte)i));
             cardService.Daten.Insert(data);
-            // A new receipt per booking: one Receipt keeps adding pages to its one document.
-            containerProvider.Resolve<IReceipt>().Create(data, new BelegeExtended { Wert = (long)(paid * 100), Datum = $"{data.BookingDate:yyyy-MM-dd HH:mm:ss}", Bonus = granted, OldBonus = Bonus, CurrentBonus = Bonus + granted }, granted != 0);
+            // A new receipt per booking: one Receipt keeps adding pages to its one document. Its
+            // failure is shown once the screen shows the booking.
+            var receipt = containerProvider.Resolve<IReceipt>().Create(data, new BelegeExtended { Wert = (long)(paid * 100), Datum = $"{data.BookingDate:yyyy-MM-dd HH:mm:ss}", Bonus = granted, OldBonus = Bonus, CurrentBonus = Bonus + granted }, granted != 0);
 
             CardValue = newValue;
             Bonus += granted;
             Payment = BonusAmount = string.Empty;
             BookingText = $"Gebucht: {data.BookingValue:0.00} €";
             ShowReceipt(data);
+            await receipt;
         }
         catch (Exception e)
         {

@@ -10,5 +10,5 @@ public interface IReceipt
     /// <summary>
     /// extended is optional and false when left out.
     /// </summary>
-    void Create(Data data, BelegeExtended belegeExtended, bool extended = false);
+    Task Create(Data data, BelegeExtended belegeExtended, bool extended = false);
 }

@@ -60,11 +60,11 @@ namespace BookingReceipt.Receipts.CashModule
         }
 
         /// <summary>
-        /// async void, so callers cannot await completion or observe exceptions from the settings
-        /// reads, the save or the printer. Fields d and gfx are shared per instance, so overlapping
-        /// calls on one instance would draw into each other's state.
+        /// The returned task completes after the save and the printout, and carries any exception
+        /// from the settings reads, the save or the printer. Fields d and gfx are shared per
+        /// instance, so overlapping calls on one instance would draw into each other's state.
         /// </summary>
-        public async void Create(Data data, BelegeExtended belegeExtended, bool extended = false)
+        public async Task Create(Data data, BelegeExtended belegeExtended, bool extended = false)
         {
             // Club address is copied onto the shared controller so DrawStrClubname can read
             // Company1 later. A missing "Clubname" key makes the header line skip the club name.
@@ -89,14 +89,14 @@ namespace BookingReceipt.Receipts.CashModule
             font = new PdfSharpCore.Drawing.XFont("Arial", 12, XFontStyle.Regular, options);
             fontNormal = new PdfSharpCore.Drawing.XFont("Arial", 14, XFontStyle.Regular, options);
 
-            CreatePage(offsetY, rcFirma, rcLogo, rc, belegeExtended, extended);
+            await CreatePage(offsetY, rcFirma, rcLogo, rc, belegeExtended, extended);
         }
 
         /// <summary>
         /// The incoming offsetY and rectangles are overwritten at once, so the values passed in
         /// have no effect.
         /// </summary>
-        async void CreatePage(double offsetY, XRect rcFirma, XRect rcLogo, XRect rc, BelegeExtended belegeExtended, bool extended)
+        async Task CreatePage(double offsetY, XRect rcFirma, XRect rcLogo, XRect rc, BelegeExtended belegeExtended, bool extended)
         {
             offsetY = 0;
 
@@ -188,9 +188,10 @@ namespace BookingReceipt.Receipts.CashModule
 
             if (com != "Kein Drucker")
             {
-                // int.Parse throws on a non-numeric "Baudrate" setting. Because the method is
-                // async void, that exception is not returned to the caller.
-                SerialPrinter printer = new SerialPrinter(com, int.Parse(baudrate));
+                // int.Parse throws on a non-numeric "Baudrate" setting, and the exception goes to
+                // the caller through the returned task. The port is released when the printout is
+                // sent.
+                using SerialPrinter printer = new SerialPrinter(com, int.Parse(baudrate));
                 EPSON e = new EPSON();
                 // The printed receipt always includes the bonus lines, whatever the extended flag
                 // is. Example: with payment 50 and bonus 5, the top-up line shows "55,00 €" while
@@ -471,7 +472,7 @@ namespace BookingReceipt.Receipts.CashModule
             var path = $"{System.AppDomain.CurrentDomain.BaseDirectory}\\Images\\Logo-SystemCard.png";
             // A missing image file makes FromFile fail, and that stops the whole receipt before
             // anything is saved.
-            XImage image = XImage.FromFile(path);
+            using XImage image = XImage.FromFile(path);
 
             gfx.DrawImage(image, rcLogo);
         }
