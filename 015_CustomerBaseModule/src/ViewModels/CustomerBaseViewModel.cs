@@ -197,12 +197,17 @@ public class CustomerBaseViewModel : ExtendedViewModelBase, ICustomerBaseViewMod
 
     /// <summary>
     /// Fire-and-forget from the CardList setter: the figures arrive after the setter returns, so
-    /// Umsatz and the booking counts can briefly show the previous customer's values. Does nothing
+    /// Umsatz and the booking counts can briefly show the previous customer's values. Clears them
     /// while no current customer or its ID is null.
     /// </summary>
     private async Task GetUmsatz()
     {
-        if (CurrentState.CurrentCustomer == null || CurrentState.CurrentCustomer.ID == null) return;
+        if (CurrentState.CurrentCustomer == null || CurrentState.CurrentCustomer.ID == null)
+        {
+            Umsatz = UmsatzVorjahr = string.Empty;
+            AnzahlBuchungen = AnzahlBuchungenVorjahr = 0;
+            return;
+        }
 
         // Item1 is the turnover, formatted as currency with two decimals in the current culture;
         // Item2 is the booking count. An empty card list is still passed to the repository.
@@ -361,7 +366,7 @@ public class CustomerBaseViewModel : ExtendedViewModelBase, ICustomerBaseViewMod
         // Customers with an ID of zero or below are left out of the export, and rows are ordered
         // by customer ID.
         var lstCustomers = customerRepository.FindAll().Where(t => t.CustomerId > 0).OrderBy(t => t.CustomerId).ToList();
-        var wb = new XLWorkbook();
+        using var wb = new XLWorkbook();
         var sheet = wb.Worksheets.Add("SC-Cash Kunden Export");
         sheet.Cell("A1").Value = SR.KundenNr;
         sheet.Cell("B1").Value = SR.Name;
@@ -615,6 +620,12 @@ public class CustomerBaseViewModel : ExtendedViewModelBase, ICustomerBaseViewMod
 
     private void BgRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
     {
+        // A failed search is logged, not read (e.Result would rethrow it), and the list stays as loaded.
+        if (e.Error != null)
+        {
+            debugServices.LogEntry(e.Error, ErrorLevel.Error);
+            return;
+        }
         var lstTemp = e.Result as List<Customer>;
         CustomerList = new ObservableCollection<Customer>(lstTemp ?? []);
         // Several hits open the selection list; exactly one hit is loaded directly; no hit only
