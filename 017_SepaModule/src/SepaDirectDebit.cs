@@ -52,7 +52,6 @@ public class SepaDirectDebit : ISepa
         }
 
 
-        SepaCreditTransferPaymentInformation paymentInformation = new SepaCreditTransferPaymentInformation();
         // Collection date is four days out, moved to Monday when it lands on a weekend: Thursday
         // plus four is Monday, Tuesday plus four is Saturday and becomes Monday.
         DateTime execDate = System.DateTime.Now.AddDays(4);
@@ -78,9 +77,9 @@ public class SepaDirectDebit : ISepa
         bankIn.Bic = bankIn.Bic.Replace(" ", "").Replace("/", "");
 
         // Convert.ToInt32 rounds to the nearest integer, half to even, and throws
-        // OverflowException when the quotient is out of Int32 range. Example: 12345.00 divided by
-        // 100 gives 123.45, which becomes 123.
-        long n_amountInCents = Math.Abs(Convert.ToInt32((@record.PaymentValue / 100.00m)));
+        // OverflowException when the product is out of Int32 range. Example: 123.45 times 100
+        // gives 12345 cents.
+        long n_amountInCents = Math.Abs(Convert.ToInt32((@record.PaymentValue * 100.00m)));
         var PaymentString = n_amountInCents.ToString();
         string RefNum =@record.InvoiceNumber.Number; // must be unique for a data collect block
             // The batch id has one-second resolution, so two calls within the same second get the
@@ -103,20 +102,21 @@ public class SepaDirectDebit : ISepa
                 return;
             }
 
-            SepaCreditTransferTransactionInformation transactionInformation
-                = (SepaCreditTransferTransactionInformation)paymentInformation.NewTransactionInformation();
+            SepaDirectDebitTransactionInformation transactionInformation
+                = (SepaDirectDebitTransactionInformation)aPaymentInformation.NewTransactionInformation();
 
             // Add Transaction to Payment Information
-            paymentInformation.TransactionInformations.Add(transactionInformation);
+            aPaymentInformation.TransactionInformations.Add(transactionInformation);
 
             // Writing of Records C-lines
             StringBuilder newDTAUSFile3 = new StringBuilder();
 
             // The C-line is only written when the customer has both an IBAN and a BIC after
-            // cleanup.
+            // cleanup. Its bank code and account number are the ones a German IBAN holds in
+            // characters 5-12 and 13-22.
             if (bankIn.Iban.Length > 0 && bankIn.Bic.Length > 0)
             {
-                newDTAUSFile3 = WriteHeaderC(ref newDTAUSFile3, address.Name, address.Bic, address.Iban, PaymentString, RefNum, "Rg. " + @record.InvoiceNumber.Number);
+                newDTAUSFile3 = WriteHeaderC(ref newDTAUSFile3, @record.Customer.Name, bankIn.Iban.Substring(4, 8), bankIn.Iban.Substring(12), PaymentString, RefNum, "Rg. " + @record.InvoiceNumber.Number);
                 bool b_Datensatz_C_vorhanden = true;
             }
     }
@@ -156,17 +156,16 @@ public class SepaDirectDebit : ISepa
         }
         sb.Append("0216");
         sb.Append("C");
-        // PadLeft only widens; a value longer than 8 characters is kept whole and the line gets
-        // longer than its fixed width.
-        sb.Append(address.Bic.Replace(" ", "").Trim().PadLeft(8, '0'));
+        // The sender's bank code and account number are taken from its IBAN like the customer's.
+        sb.Append(address.Iban.Replace(" ", "").Trim().Substring(4, 8));
         sb.Append(blz.Trim().PadLeft(8, '0'));
         sb.Append(konto.Trim().PadLeft(10, '0'));
         sb.Append("0000000000000");
         sb.Append("05000");
         sb.Append(" "); // template row was wrong with two spaces! correct would be only one. after "05000"
         sb.Append("00000000000");
-        sb.Append(address.Bic.Replace(" ", "").Trim().PadLeft(8, '0'));
-        sb.Append(address.Iban.Replace(" ", "").Trim().PadLeft(10, '0'));
+        sb.Append(address.Iban.Replace(" ", "").Trim().Substring(4, 8));
+        sb.Append(address.Iban.Replace(" ", "").Trim().Substring(12).PadLeft(10, '0'));
         // The amount is right-aligned in 11 digits, so "123" becomes "00000000123".
         sb.Append(wert.Trim().PadLeft(11, '0'));
         sb.Append("   ");
@@ -209,17 +208,11 @@ public class SepaDirectDebit : ISepa
         loggerFacade.Log("aPain.InitiatingParty.BankPartyIdentification = 'DE00ZZZ00000000000'", Category.Debug, Priority.None);
             // Add Debitory-Info to Message
             sepaDirectDebitPaymentInformation = (SepaDirectDebitPaymentInformation)aPain.NewPaymentInformation();
-            // Errors while parsing the creditor IBAN or BIC are swallowed, and the document is
-            // still returned.
-            try
-            {
-                sepaDirectDebitPaymentInformation.Creditor.Name = (address.Company1 + " " + address.Company2).Trim();
-                sepaDirectDebitPaymentInformation.CreditorAccountIBAN = new SepaIBAN(IBAN); ;
-                sepaDirectDebitPaymentInformation.CreditorAgentBIC = new SepaBIC(BIC); //Adresse und Bankverbindung der Firma.
-            }
-            catch
-            {
-            }
+            // An invalid or empty creditor IBAN or BIC throws, so no document is returned without
+            // the creditor's account.
+            sepaDirectDebitPaymentInformation.Creditor.Name = (address.Company1 + " " + address.Company2).Trim();
+            sepaDirectDebitPaymentInformation.CreditorAccountIBAN = new SepaIBAN(IBAN); ;
+            sepaDirectDebitPaymentInformation.CreditorAgentBIC = new SepaBIC(BIC); //Adresse und Bankverbindung der Firma.
 
 
 

@@ -52,15 +52,11 @@ public class SepaDirectDebitPaymentInformation
     public string LocalInstrumentCode { get; set; }
     public string SequenceType { get; set; }
     public DateTime RequestedCollectionDate { get; set; }
+    public List<SepaDirectDebitTransactionInformation> TransactionInformations { get; } = [];
+    public SepaDirectDebitTransactionInformation NewTransactionInformation() => new();
 }
 
-public class SepaCreditTransferTransactionInformation { }
-
-public class SepaCreditTransferPaymentInformation
-{
-    public List<SepaCreditTransferTransactionInformation> TransactionInformations { get; } = [];
-    public SepaCreditTransferTransactionInformation NewTransactionInformation() => new();
-}
+public class SepaDirectDebitTransactionInformation { }
 
 /// <summary>The message as a document; SepaDirectDebit keeps none, so none is written.</summary>
 public class SepaDocument
