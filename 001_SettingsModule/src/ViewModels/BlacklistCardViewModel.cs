@@ -154,7 +154,11 @@ namespace SettingsModule.ViewModels
             headerViewModel.IsBusy = true;
             var ccAcceptance = GetCardLicenseData();
 
-            if (TestIfInvalidCard(ccAcceptance)) return;
+            if (TestIfInvalidCard(ccAcceptance))
+            {
+                ReadyToWrite = true;
+                return;
+            }
             using var bw = new BackgroundWorker();
             // Result codes: 0 means the second contact card was written, 1 means the second card
             // failed, 2 means the first card or the contactless card was written, 3 means the
@@ -222,8 +226,8 @@ namespace SettingsModule.ViewModels
                 try
                 {
                     headerViewModel.Message = string.Empty;
-                    // If DoWork threw, reading e.Result throws, and the catch only clears the
-                    // message.
+                    // If DoWork threw, reading e.Result throws, and the catch reports the write as
+                    // aborted.
                     var rr = int.Parse(e.Result.ToString());
                     switch (rr)
                     {
@@ -241,9 +245,9 @@ namespace SettingsModule.ViewModels
                                 var msgPart2 = "";
                                 if (blacklist.Count > 22)
                                 {
-                                    // This counts the numbers meant for the second card; with 30
-                                    // numbers it reports 8.
-                                    nummern = blacklist.Count - 22;
+                                    // This counts the numbers written to the second card; with 30
+                                    // numbers it reports 8, with more than 44 it reports 22.
+                                    nummern = Math.Min(blacklist.Count - 22, 22);
                                 }
                                 var meldung1 = $"{nummern} {SettingsModule.Strings.SR.ResourceManager.GetString("Nummern wurden geschrieben. Bitte markieren Sie die Karte als Nummer 2 und stecken sie als 2. in den Ballautomat!", Thread.CurrentThread.CurrentUICulture)}\n\n{msgPart2}";
 
@@ -304,11 +308,12 @@ namespace SettingsModule.ViewModels
                                 }
                                 else
                                 {
-                                    meldung = $"{nummern} {SettingsModule.Strings.SR.ResourceManager.GetString("Nummern wurden geschrieben. Bitte markieren Sie die Karte als Nummer 2 und stecken sie in den Ballautomat!", Thread.CurrentThread.CurrentUICulture)}\n\n{msgPart1}";
+                                    // The list fits on one card, so the next save writes a first card again.
+                                    meldung = $"{nummern} {SettingsModule.Strings.SR.ResourceManager.GetString("Nummern wurden geschrieben. Bitte markieren Sie die Karte als Nummer 1 und stecken sie als 1. in den Ballautomat!", Thread.CurrentThread.CurrentUICulture)}\n\n{msgPart1}";
                                     if (MessageBoxResult.OK == MessageBox.Show(meldung,
                                         "", MessageBoxButton.OKCancel, MessageBoxImage.Information))
                                     {
-                                        ldf = 2; // weiter mit Zweite Karte
+                                        ldf = 1; // weiter mit Erste Karte
                                         ReadyToWrite = false;
                                     }
                                     else
@@ -347,11 +352,12 @@ namespace SettingsModule.ViewModels
                 }
                 catch
                 {
-                    headerViewModel.Message = string.Empty;
+                    headerViewModel.Message = SettingsModule.Strings.SR.ResourceManager.GetString("Schreibvorgang abgebrochen", Thread.CurrentThread.CurrentUICulture);
                 }
-                // Saving is enabled again after every outcome, including an exception in the
-                // handler.
+                // Saving is enabled again and the header is no longer busy after every outcome,
+                // including an exception in the handler.
                 ReadyToWrite = true;
+                headerViewModel.IsBusy = false;
             };
             bw.RunWorkerAsync();
         }

@@ -101,8 +101,8 @@ namespace SettingsModule.ViewModels
                         isNoDataCard = true;
                         headerViewModel.Message = SettingsModule.Strings.SR.ResourceManager.GetString("Vorgang abgebrochen. Bitte Karte ziehen", Thread.CurrentThread.CurrentUICulture);
                         debugServices.SetDebug("Vorgang abgebrochen", null);
-                        // This early return leaves IsBusy and IsIndeterminate set, so the header
-                        // stays busy after an abort.
+                        headerViewModel.IsBusy = false;
+                        IsIndeterminate = false;
                         return;
                     }
                 }
@@ -120,8 +120,7 @@ namespace SettingsModule.ViewModels
                 bool res = await terminalService.WriteDatenkarte(1, appController.CountryCode, appController.LicenseKey, nummer.ToString().PadLeft(8, '0'), semaphore);
                 DoEvents();
 
-                // Both branches show the same message, so the outcome of the write is not
-                // reflected in the header.
+                // A failed write is reported as such, and that message stays in the header.
                 if (res)
                 {
                     headerViewModel.Message = SettingsModule.Strings.SR.ResourceManager.GetString("Vorgang beendet. Bitte Karte ziehen", Thread.CurrentThread.CurrentUICulture);
@@ -129,16 +128,16 @@ namespace SettingsModule.ViewModels
                 }
                 else
                 {
-                    headerViewModel.Message = SettingsModule.Strings.SR.ResourceManager.GetString("Vorgang beendet. Bitte Karte ziehen", Thread.CurrentThread.CurrentUICulture);
+                    headerViewModel.Message = SettingsModule.Strings.SR.ResourceManager.GetString("Schreibvorgang fehlgeschlagen", Thread.CurrentThread.CurrentUICulture);
                     headerViewModel.IsBusy = false;
                 }
                 IsIndeterminate = false;
                 // Blocks the UI thread for one second. The header does not repaint during this
                 // wait.
                 Thread.Sleep(1000);
-                // isNoDataCard is only set on the path that already returned, so this always shows
-                // "Karte ziehen".
-                headerViewModel.Message = isNoDataCard ? SettingsModule.Strings.SR.ResourceManager.GetString("Keine Datenkarte gesteckt", Thread.CurrentThread.CurrentUICulture) : SettingsModule.Strings.SR.ResourceManager.GetString("Karte ziehen", Thread.CurrentThread.CurrentUICulture);
+                // isNoDataCard is only set on the path that already returned, so after a written
+                // card this always shows "Karte ziehen".
+                if (res) headerViewModel.Message = isNoDataCard ? SettingsModule.Strings.SR.ResourceManager.GetString("Keine Datenkarte gesteckt", Thread.CurrentThread.CurrentUICulture) : SettingsModule.Strings.SR.ResourceManager.GetString("Karte ziehen", Thread.CurrentThread.CurrentUICulture);
                 headerViewModel.IsBusy = false;
             }
             else

@@ -51,12 +51,12 @@ namespace SettingsModule.ViewModels
         }
 
         /// <summary>
-        /// The length check rejects anything shorter than 8 characters, as in "HH:mm:ss". Spaces
-        /// are removed only after the check, so padded input can pass it and still be short.
+        /// The length check rejects anything shorter than 8 characters, as in "HH:mm:ss", counted
+        /// without the spaces that are removed before the write.
         /// </summary>
         private void WriteExecute()
         {
-            if (Zeit.Length < 8)
+            if (Zeit.Replace(" ", "").Length < 8)
             {
                 MessageBox.Show("Ungültige Zeitangabe! Bitte beachten Sie die Formatierung der Zeitangabe!", "");
                 return;

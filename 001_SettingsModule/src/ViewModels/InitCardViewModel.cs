@@ -72,8 +72,8 @@ namespace SettingsModule.ViewModels
             this.appController = appController;
             this.debugServices = debugServices;
             this.headerViewModel.Message = "";
-            // The service user is recognised by user name only. OnActivated also checks the admin
-            // role before it changes ServiceEnabled.
+            // The service user is recognised by user name only. OnActivated shows the service
+            // fields only to the service user with the admin role.
             IsServiceEnabled = this.authenticationService.CurrentUser.UserName == "Service";
 
             View = view;
@@ -92,14 +92,14 @@ namespace SettingsModule.ViewModels
             if (IsActive)
             {
                 LoadedCommand.Execute(null);
-                // If the user lacks the admin role, ServiceEnabled keeps whatever value it had
-                // before.
+                // A user without the admin role never sees the service fields.
                 var isService = (authenticationService.CurrentUser.Roles.Contains("AdminRole"));
                 if (isService)
                 {
                     if (authenticationService.CurrentUser.UserName == "Service") ServiceEnabled = Visibility.Visible;
                     else ServiceEnabled = Visibility.Collapsed;
                 }
+                else ServiceEnabled = Visibility.Collapsed;
             }
         }
 
@@ -132,7 +132,7 @@ namespace SettingsModule.ViewModels
         {
             // Every setter for a price string also parses the text into its decimal partner, using
             // the current culture. Text that cannot be parsed throws after the string has already
-            // been stored, so the two can differ.
+            // been stored, so the two can differ; SaveExecute therefore parses the texts again.
             get => preis4aa; set
             {
                 SetProperty(ref preis4aa, value);
@@ -310,10 +310,11 @@ namespace SettingsModule.ViewModels
             var ldt = false;
             try
             {
-                // Mobilfunknummer is filled straight into its backing field, so no change
-                // notification is raised and the bound view does not update from this call.
+                // Mobilfunknummer is filled straight into its backing field, so its change is
+                // announced after the call.
                 terminalService.ReadInitKarte(ref succ, ref leser, ref tuerleser, ref ausgabezeit, ref orginal, ref eraser, ref ss, ref ladechek, ref prs,
                 ref pr4, ref blg, ref es, ref ldt, ref mobilfunknummer);
+                RaisePropertyChanged(nameof(Mobilfunknummer));
                 var v = (Views.InitCardView)View;
                 v.CmbTuer.SelectedIndex = blg ? 0 : 1;
                 v.CmbLadedaten.SelectedIndex = ldt ? 0 : 1;
@@ -452,6 +453,12 @@ namespace SettingsModule.ViewModels
                 {
                     ReadyToWrite = false;
                     headerViewModel.IsBusy = true;
+                    // A price text that does not parse fails the save instead of writing the last
+                    // price that did.
+                    Preis1 = decimal.Parse(Preis1a);
+                    Preis2 = decimal.Parse(Preis2a);
+                    Preis3 = decimal.Parse(Preis3a);
+                    Preis4 = decimal.Parse(Preis4a);
                     // A door-reader save goes entirely through SaveTuerExecute, so it does not
                     // store SMSIndex up front and does not use this retry loop.
                     if (IsTuerleser)
@@ -513,6 +520,8 @@ namespace SettingsModule.ViewModels
                         continue;
                     }
                     headerViewModel.Message = SR.Schreibvorgang_fehlgeschlagen;
+                    headerViewModel.IsBusy = false;
+                    ReadyToWrite = true;
                 }
                 return;
             }
@@ -594,12 +603,12 @@ namespace SettingsModule.ViewModels
         }
 
         /// <summary>
-        /// This handler ignores e.Error and always reports success, so a failed door-reader write
-        /// still shows as finished.
+        /// An exception thrown in WriteWork arrives here through e.Error and is reported as a
+        /// failed write.
         /// </summary>
         private void RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            headerViewModel.Message = SR.Schreibvorgang_abgeschlossen;
+            headerViewModel.Message = e.Error != null ? SR.Schreibvorgang_fehlgeschlagen : SR.Schreibvorgang_abgeschlossen;
             ReadyToWrite = true;
             headerViewModel.IsBusy = false;
         }

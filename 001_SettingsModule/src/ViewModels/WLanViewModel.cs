@@ -105,30 +105,37 @@ public class WLanViewModel : ExtendedViewModelBase, IWLanViewModel
 
   /// <summary>
   /// The order is save, then the success message, then a 1.5 second pause, then back to the
-  /// settings menu. If parsing throws in the save task, the awaited exception ends this async void
-  /// method before the message is shown.
+  /// settings menu. A price that does not parse shows the failure message and stays on the screen.
   /// </summary>
   private async void ExecuteSaveCommand()
   {
-    await SaveCommandAsync().ConfigureAwait(true);
+    try
+    {
+      await SaveCommandAsync().ConfigureAwait(true);
+    }
+    catch (FormatException)
+    {
+      this.headerViewModel.Message = global::SettingsModule.Strings.SR.Schreibvorgang_fehlgeschlagen;
+      return;
+    }
     this.headerViewModel.Message = "Erfolgreich gespeichert";
     await Task.Delay(1500);
     this.BackCommand.Execute(default);
   }
 
   /// <summary>
-  /// Runs on a pool thread. The writes are not a single transaction: a price that fails
-  /// decimal.Parse stops the sequence, so only the keys before it are written and the address and
-  /// port keys are skipped. decimal.Parse uses the current culture, so "12,50" and "12.50" may read
-  /// differently depending on the machine.
+  /// Runs on a pool thread. The four prices are parsed before the first write, so a price that
+  /// fails decimal.Parse writes no key at all. decimal.Parse uses the current culture, so "12,50"
+  /// and "12.50" may read differently depending on the machine.
   /// </summary>
   private Task SaveCommandAsync() => Task.Factory.StartNew(() =>
   {
+    var prices = new[] { this.FullGuestValue, this.ReducedGuestValue, this.ProValue, this.ClubMemberValue }.Select(t => decimal.Parse(t)).ToArray();
     settingRepository.SetKey("WLan aktiv", this.LanServerActive);
-    settingRepository.SetKey("Gastbetrag Voll", decimal.Parse(this.FullGuestValue));
-    settingRepository.SetKey("Gastbetrag Reduziert", decimal.Parse(this.ReducedGuestValue));
-    settingRepository.SetKey("Profispieler Betrag", decimal.Parse(this.ProValue));
-    settingRepository.SetKey("Clubmitglied Betrag", decimal.Parse(this.ClubMemberValue));
+    settingRepository.SetKey("Gastbetrag Voll", prices[0]);
+    settingRepository.SetKey("Gastbetrag Reduziert", prices[1]);
+    settingRepository.SetKey("Profispieler Betrag", prices[2]);
+    settingRepository.SetKey("Clubmitglied Betrag", prices[3]);
 
     settingRepository.SetKey("IP-Adresse Leser", this.IpAddressReader);
     settingRepository.SetKey("Port Leser", this.PortReader);

@@ -78,7 +78,7 @@ namespace SettingsModule.Views
                 xPuls.Text = "09";
                 xPause.Text = "07";
                 yTakt.Text = "01";
-                xPause.IsEnabled = true;
+                xPuls.IsEnabled = true;
                 yTakt.IsEnabled = true;
                 xStandardPreis.Text = 0.ToString();
                 xPreisPro.Text = 0.ToString();
