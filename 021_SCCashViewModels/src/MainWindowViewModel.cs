@@ -307,6 +307,7 @@ public class MainWindowViewModel : ViewModelBase, IDisposable
             }
             catch (Exception er)
             {
+                dialogService.ShowNotification(er.Message, _ => { });
             }
         }
 
@@ -317,6 +318,7 @@ public class MainWindowViewModel : ViewModelBase, IDisposable
         }
         catch (Exception er)
         {
+            dialogService.ShowNotification(er.Message, _ => { });
         }
     }
 
@@ -438,9 +440,9 @@ public class MainWindowViewModel : ViewModelBase, IDisposable
 
         ViewsHelper.DeactivateActiveViews(_region);
 
-        // If a settings view is already in the region, it is only activated again and the code
-        // below does not run.
-        if(ViewsHelper.TryActivateViewModel<ISettingsMenuViewModel>(_region))
+        // If a settings view is already in the region, an admin user only gets it activated again
+        // and the code below does not run; any other user goes through the role check below.
+        if(authenticationService.CurrentUser.Roles.Contains("AdminRole") && ViewsHelper.TryActivateViewModel<ISettingsMenuViewModel>(_region))
         {
             return;
         }

@@ -208,6 +208,16 @@ public class DataLayerTests
     }
 
     [Fact]
+    public async Task AnAdminRoleIsStoredOnceHoweverOftenItIsSaved()
+    {
+        var (given, fresh) = (new AdminRole { Id = Guid.NewGuid() }, new AdminRole());
+        foreach (var role in new[] { given, given, fresh, fresh }) await role.SaveAsync();
+        Assert.NotEqual(Guid.Empty, fresh.Id);
+        Assert.Equal(1, await DB.Collection<AdminRole>().CountDocumentsAsync(t => t.Id == given.Id));
+        Assert.Equal(1, await DB.Collection<AdminRole>().CountDocumentsAsync(t => t.Id == fresh.Id));
+    }
+
+    [Fact]
     public async Task SetDebugStoresADebugMessage()
     {
         Container().Resolve<IDebugServices>().SetDebug("DL Testmeldung", 12.5m);

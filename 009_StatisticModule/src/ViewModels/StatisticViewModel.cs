@@ -224,12 +224,12 @@ namespace StatisticModule.ViewModels
                 query = GetSelectionYearMonthQuery(query);
             }
 
-            // Both bounds are inclusive. int.Parse throws if either card text is not a whole
-            // number. Card2 is parsed even though only Card1 is checked for blank text.
+            // Both bounds are inclusive. int.Parse throws if the first card text is not a whole
+            // number. A second card text that is not one searches just the first card.
             if (!string.IsNullOrWhiteSpace(Card1))
             {
                 var c1 = int.Parse(Card1);
-                var c2 = int.Parse(Card2);
+                var c2 = int.TryParse(Card2, out var till) ? till : c1;
                 query = query.Where(t => t.CardNumber >= c1 && t.CardNumber <= c2);
             }
 
@@ -463,7 +463,7 @@ namespace StatisticModule.ViewModels
             var statistikname = dialog.Statistikname;
 
             var listData = new List<Data>();
-            foreach (var item in RecordList)
+            foreach (var item in RecordList ?? [])
             {
                 listData.Add(item);
             }

@@ -5,7 +5,7 @@ using System;
 namespace DomainClasses.Models
 {
     /// <summary>
-    /// Takes its ID from a new Guid string rather than an ObjectId.
+    /// Takes its ID from a new Guid rather than an ObjectId.
     /// </summary>
     public sealed class AdminRole : Role, IEntity
     {
@@ -21,12 +21,12 @@ namespace DomainClasses.Models
 
         public object GenerateNewID()
         {
-            return Guid.NewGuid().ToString();
+            return Guid.NewGuid();
         }
 
         public bool HasDefaultID()
         {
-            return Guid.Empty.Equals(Guid.Empty);
+            return Guid.Empty.Equals(Id);
         }
     }
 }
