@@ -154,18 +154,19 @@ public class SepaDirectDebit : ISepa
         {
             strScheinSchein = strScheinSchein.Substring(0, 27);
         }
+        // The sender's bank code and account number are taken from its IBAN like the customer's.
+        var senderIban = address.Iban.Replace(" ", "").Trim();
         sb.Append("0216");
         sb.Append("C");
-        // The sender's bank code and account number are taken from its IBAN like the customer's.
-        sb.Append(address.Iban.Replace(" ", "").Trim().Substring(4, 8));
+        sb.Append(senderIban.Substring(4, 8));
         sb.Append(blz.Trim().PadLeft(8, '0'));
         sb.Append(konto.Trim().PadLeft(10, '0'));
         sb.Append("0000000000000");
         sb.Append("05000");
         sb.Append(" "); // template row was wrong with two spaces! correct would be only one. after "05000"
         sb.Append("00000000000");
-        sb.Append(address.Iban.Replace(" ", "").Trim().Substring(4, 8));
-        sb.Append(address.Iban.Replace(" ", "").Trim().Substring(12).PadLeft(10, '0'));
+        sb.Append(senderIban.Substring(4, 8));
+        sb.Append(senderIban.Substring(12).PadLeft(10, '0'));
         // The amount is right-aligned in 11 digits, so "123" becomes "00000000123".
         sb.Append(wert.Trim().PadLeft(11, '0'));
         sb.Append("   ");
