@@ -27,7 +27,7 @@ public class CardBackTests
         // The booking and the fields as CardBackViewModel.CreateBeleg fills them (the view model itself needs WPF)
         var data = new Data { PaymentValue = -12.34m, BookingValue = -12.34m, CardNumber = 4711, FirstName = "Erika", LastName = "Muster" };
         var file = Path.Combine(dir, "4711.pdf");
-        var pdfDoc = new PdfDocument(new PdfReader(Path.Combine(DatabaseFixture.RepositoryRoot, "019_CardBackModule", "src", "Templates", "Buchungsbeleg.pdf")), new PdfWriter(file));
+        var pdfDoc = new PdfDocument(new PdfReader(Path.Combine(DatabaseFixture.RepositoryRoot, "CardBackModule", "src", "Templates", "Buchungsbeleg.pdf")), new PdfWriter(file));
         var form = PdfAcroForm.GetAcroForm(pdfDoc, true);
         form.SetGenerateAppearance(true);
         foreach (var (name, value) in new[] { ("txtPartnerID", "00000001"), ("txtPartner", "Golfanlage"), ("txtKostenart", ""), ("txtBeleg", "00042"),
