@@ -26,7 +26,7 @@ public class SepaTests
         // The code reads BaseDirectory + "\Templates\blz_2013_09_09_txt.txt": on Linux that is one file name
         var blz = AppDomain.CurrentDomain.BaseDirectory + "\\Templates\\blz_2013_09_09_txt.txt";
         if (!File.Exists(blz)) File.Copy(Path.Combine(AppContext.BaseDirectory, "Templates", "blz_2013_09_09_txt.txt"), blz);
-        var controller = new Controller(new ConfigurationBuilder().AddJsonFile(Path.Combine(DatabaseFixture.RepositoryRoot, "021_SCCashViewModels", "src", "appsettings.json"))
+        var controller = new Controller(new ConfigurationBuilder().AddJsonFile(Path.Combine(DatabaseFixture.RepositoryRoot, "SC_Cash", "src", "appsettings.json"))
             .AddInMemoryCollection(settings).Build());
         var c = new UnityContainerExtension();
         c.RegisterInstance<IController>(controller).RegisterInstance<ILoggerFacade>(logger);

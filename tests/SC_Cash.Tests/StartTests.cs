@@ -10,7 +10,7 @@ namespace SC_Cash.Tests;
 [Collection("Database")]
 public class StartTests(DatabaseFixture database)
 {
-    static readonly string File = Path.Combine(DatabaseFixture.RepositoryRoot, "021_SCCashViewModels", "src", "appsettings.json");
+    static readonly string File = Path.Combine(DatabaseFixture.RepositoryRoot, "SC_Cash", "src", "appsettings.json");
 
     [Fact]
     public void ControllerTakesItsValuesFromTheConfiguration()
