@@ -211,13 +211,13 @@ public class CustomerBaseViewModel : ExtendedViewModelBase, ICustomerBaseViewMod
 
         // Item1 is the turnover, formatted as currency with two decimals in the current culture;
         // Item2 is the booking count. An empty card list is still passed to the repository.
-        var tup = await dataRepository.GetUmsatz(cardList.Select(t => t.CardNumber).ToList());
-        Umsatz = $"{tup.Item1:C2}";
+        var aktuell = await dataRepository.GetUmsatz(cardList.Select(t => t.CardNumber).ToList());
+        Umsatz = $"{aktuell.Item1:C2}";
 
         var vorjahr = await dataRepository.GetUmsatzVorjahr(cardList.Select(t => t.CardNumber).ToList());
         UmsatzVorjahr = $"{vorjahr.Item1:C2}";
 
-        AnzahlBuchungen = tup.Item2;
+        AnzahlBuchungen = aktuell.Item2;
         AnzahlBuchungenVorjahr = vorjahr.Item2;
     }
 
@@ -589,9 +589,9 @@ public class CustomerBaseViewModel : ExtendedViewModelBase, ICustomerBaseViewMod
         // name are skipped.
         if (!int.TryParse(searchString, out intRes))
         {
-            var str = searchString.ToUpper();
+            var prefix = searchString.ToUpper();
             lstTemp = (from em in CustomerList.ToList()
-                       where !string.IsNullOrWhiteSpace(em.LastName) && em.LastName.ToUpper().StartsWith(str)
+                       where !string.IsNullOrWhiteSpace(em.LastName) && em.LastName.ToUpper().StartsWith(prefix)
                        orderby em.LastName, em.FirstName
                        select em).ToList();
             

@@ -25,8 +25,7 @@ namespace CustomerBaseModule.Views
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            int i = 0;
-            if (!int.TryParse(txtCard.Text, out i))
+            if (!int.TryParse(txtCard.Text, out _))
             {
                 MessageBox.Show(Strings.SR.ResourceManager.GetString("Ungültige KartenNr", System.Threading.Thread.CurrentThread.CurrentUICulture), "", 
                     MessageBoxButton.OK, MessageBoxImage.Information);
@@ -42,8 +41,7 @@ namespace CustomerBaseModule.Views
                 // With no date picked, the card's validity defaults to 2099-12-31.
                 Date = DpDate.SelectedDate.HasValue ? DpDate.SelectedDate.Value : new DateTime(2099, 12, 31);
                 Karte = txtCard.Text.Trim();
-                const bool dialogResult = true;
-                DialogResult = dialogResult;
+                DialogResult = true;
                 Close();
             }
         }
@@ -54,8 +52,7 @@ namespace CustomerBaseModule.Views
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
-            const bool dialogResult = false;
-            DialogResult = dialogResult;
+            DialogResult = false;
             Close();
         }
 
