@@ -42,7 +42,7 @@ namespace DatenImportModule.ViewModels
         /// <summary>
         /// Static, so the duplicate lookup is serialised across all instances.
         /// </summary>
-        private static object obj1 = new object();
+        private static object duplicateCheckLock = new object();
 
         public DatenkarteViewModel(IDatenkarteView view, IRegionManager regionManager, IHeaderViewModel headerViewModel,
             ICardDataService cardService, IController appcontroller, IAuthenticationService authenticationService,
@@ -118,7 +118,7 @@ namespace DatenImportModule.ViewModels
                 RaisePropertyChanged(nameof(CurrentResult));
 
                 // The return value is not used; rows arrive through TestInsertDataset.
-                var res = terminalService.ReadDatenkarte();
+                terminalService.ReadDatenkarte();
                 headerViewModel.Message = "Vorgang abgeschlossen";
                 headerViewModel.IsBusy = false;
             }
@@ -133,9 +133,9 @@ namespace DatenImportModule.ViewModels
         /// Tokens are reversed, so index 0 is the last token. More than five tokens means record
         /// tokens; otherwise token 0 is one long character string.
         /// </summary>
-        private async void TestInsertDataset(String re)
+        private async void TestInsertDataset(String message)
         {
-            string[] arr = re.ToString().Split(' ');
+            string[] arr = message.ToString().Split(' ');
             List<string> arrRev = arr.Reverse().ToList();
             if (arrRev.Count > 5)
             {
@@ -440,7 +440,7 @@ namespace DatenImportModule.ViewModels
             // Single Data Dubletten Prüfung
             if (CheckIfDataExist(d)) return false;
             // Speichern in der Datenbank
-            StoreDatabaseExtended((Data)d);
+            StoreDatabaseExtended(d);
             return true;
         }
 
@@ -449,7 +449,7 @@ namespace DatenImportModule.ViewModels
         /// </summary>
         private bool CheckIfDataExist(Data data)
         {
-            lock (obj1)
+            lock (duplicateCheckLock)
             {
                 // A row counts as a duplicate when booking date, card number and new card value
                 // all match a stored row.
