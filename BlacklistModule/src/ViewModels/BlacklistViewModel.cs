@@ -96,7 +96,7 @@ namespace BlacklistModule.ViewModels
     public ICommand LoadedCommand => loadedCommand ??= new DelegateCommand(ExecuteLoadedCommand);
     public ICommand LockCommand => lockCommand ??= new DelegateCommand(ExecuteLockCommand);
     public ICommand ShowBlackListCommand => showBlackListCommand ??= new DelegateCommand(ExecuteShowBlackListCommand);
-    public ICommand TextChangedCommand => textChangedCommand ??= new DelegateCommand(ExecuteTextChandCommand);
+    public ICommand TextChangedCommand => textChangedCommand ??= new DelegateCommand(ExecuteTextChangedCommand);
     public ICommand UnlockCommand => unlockCommand ??= new DelegateCommand(ExecuteUnlockCommand);
 
     // methods
@@ -169,7 +169,7 @@ namespace BlacklistModule.ViewModels
     }
     private async Task<string> SaveBlacklistEntryAsync(string card, string clReason, string clBy)
     {
-      var b = new BlacklistCard()
+      var blacklistCard = new BlacklistCard()
       {
         // A card blocked again keeps its one entry, which takes the new reason and reporter
         ID = blackCardRepository.FindByCondition(t => t.CardNumber == card).FirstOrDefault()?.ID,
@@ -180,10 +180,10 @@ namespace BlacklistModule.ViewModels
         Reason = clReason
       };
 
-      var b1 = new Blacklist()
+      var blacklistEntry = new Blacklist()
       {
         ByUser = authenticationService.CurrentUser,
-        Date = b.Date,
+        Date = blacklistCard.Date,
         Publisher = clBy,
         Reason = clReason
       };
@@ -193,7 +193,7 @@ namespace BlacklistModule.ViewModels
         // Both writes run together, but only the card-list insert decides the message.
         // SetCustomerCardEntry returns false for an unregistered number and its result is ignored,
         // so a block on an unknown number still reports success.
-        var all = await Task.WhenAll(InsertBlacklistCard(b), SetCustomerCardEntry(b1, card)).ConfigureAwait(false);
+        var all = await Task.WhenAll(InsertBlacklistCard(blacklistCard), SetCustomerCardEntry(blacklistEntry, card)).ConfigureAwait(false);
         return await Task.FromResult(all[0]
           ? Strings.SR.ResourceManager.GetString("Vorgang erfolgreich", Thread.CurrentThread.CurrentUICulture)
           : Strings.SR.ResourceManager.GetString("Vorgang nicht erfolgreich", Thread.CurrentThread.CurrentUICulture));
@@ -222,8 +222,7 @@ namespace BlacklistModule.ViewModels
     }
     private async Task<bool> UpdateCustomerBlacklistEntry(string card)
     {
-      var res = await customerRepository.GetCustomerByCard(card);
-      var customer = res;
+      var customer = await customerRepository.GetCustomerByCard(card);
       var ccard = customer?.Cards.SingleOrDefault(t => t.CardNumber == card);
       if (ccard == null)
       {
@@ -314,7 +313,7 @@ namespace BlacklistModule.ViewModels
     /// Typing exactly eight characters looks up an existing block and fills in reason and reporter.
     /// Any other length clears the form and disables locking.
     /// </summary>
-    private void ExecuteTextChandCommand()
+    private void ExecuteTextChangedCommand()
     {
       headerViewModel.Message = string.Empty;
       if (string.IsNullOrWhiteSpace(CardNumber))
@@ -392,10 +391,10 @@ namespace BlacklistModule.ViewModels
         SetProperty(ref scopedRegionManager, value);
         // The header view is added to the scoped region every time the manager is set; the add
         // helper is relied on to cope with a view that is already present.
-        scopedRegionManager!.SafeAddViewToRegion("Header", ((IViewModelFirst)headerViewModel).View);
+        scopedRegionManager!.SafeAddViewToRegion("Header", headerViewModel.View);
         if (scopedRegionManager.Regions.ContainsRegionWithName("Header"))
         {
-          scopedRegionManager.Regions["Header"].Activate(((IViewModelFirst)headerViewModel).View);
+          scopedRegionManager.Regions["Header"].Activate(headerViewModel.View);
         }
       }
     }
