@@ -48,7 +48,7 @@ namespace SettingsModule.ViewModels
         /// Selects which contact card is written next: 0 or 1 means the first card, 2 means the
         /// second. Every path except an accepted second-card prompt resets it to 1.
         /// </summary>
-        private int ldf;
+        private int nextCard;
         public bool ReadyToWrite
         {
             get => readyToWrite;
@@ -76,14 +76,13 @@ namespace SettingsModule.ViewModels
         private async Task<bool> IsKontaktlos()
         {
             // Only CardType 1 counts as contactless; every other value selects contact cards.
-            var online = await settingRepository.GetKey<int>("CardType", 1) == 1;
-            return online;
+            return await settingRepository.GetKey<int>("CardType", 1) == 1;
         }
         private void ExecuteBackCommand()
         {
             // Resetting to the first card stops a half-finished two-card run from resuming when
             // the screen is shown again.
-            ldf = 1;
+            nextCard = 1;
             var region = parentRegionManager.Regions[KnownRegionNames.MainContentRegion];
             region.TryActivateViewModel<ISettingsMenuViewModel>();
         }
@@ -170,7 +169,7 @@ namespace SettingsModule.ViewModels
                     bool res = false;
                     // The first pass writes up to 84 numbers contactless, or the first 22 on a
                     // contact card.
-                    if (ldf <= 1)// Primäre/1. Karte schreiben
+                    if (nextCard <= 1)// Primäre/1. Karte schreiben
                     {
                         ReadyToWrite = false;
                         if (await IsKontaktlos())
@@ -202,8 +201,8 @@ namespace SettingsModule.ViewModels
                     {
                         // Code 2 covers both a finished write and a first contact card that still
                         // needs a second one; the completion handler tells them apart by list size
-                        // and ldf.
-                        if (blacklist.Count > 22 && !await IsKontaktlos() && ldf <= 1)
+                        // and nextCard.
+                        if (blacklist.Count > 22 && !await IsKontaktlos() && nextCard <= 1)
                         {
                             s.Result = 2;// Abbruch und Warten auf 2. Karte dann weiter...
                             return;
@@ -228,11 +227,11 @@ namespace SettingsModule.ViewModels
                     headerViewModel.Message = string.Empty;
                     // If DoWork threw, reading e.Result throws, and the catch reports the write as
                     // aborted.
-                    var rr = int.Parse(e.Result.ToString());
-                    switch (rr)
+                    var resultCode = int.Parse(e.Result.ToString());
+                    switch (resultCode)
                     {
                         case 0:
-                            ldf = 1; // Erfolg alle Nummern geschrieben
+                            nextCard = 1; // Erfolg alle Nummern geschrieben
                             if (await IsKontaktlos())
                             {
                                 MessageBox.Show(SettingsModule.Strings.SR.ResourceManager.GetString("Schreibvorgang abgeschlossen!", Thread.CurrentThread.CurrentUICulture),
@@ -259,7 +258,7 @@ namespace SettingsModule.ViewModels
                             break;
 
                         case 1:
-                            ldf = 1;
+                            nextCard = 1;
                             MessageBox.Show(SettingsModule.Strings.SR.ResourceManager.GetString("Schreibvorgang der 2. Karte abgebrochen", Thread.CurrentThread.CurrentUICulture),
                                 "", MessageBoxButton.OK, MessageBoxImage.Information);
                             break;
@@ -276,7 +275,7 @@ namespace SettingsModule.ViewModels
                                 {
                                     // On the first pass the first card holds exactly 22; otherwise
                                     // the count is the numbers beyond 22.
-                                    if (ldf <= 1)
+                                    if (nextCard <= 1)
                                         nummern = 22; // Es sind mehr als 22 Nummern, also schreibe 22 Nummer
                                     else
                                         nummern = blacklist.Count - 22;
@@ -297,12 +296,12 @@ namespace SettingsModule.ViewModels
                                     if (MessageBoxResult.Cancel == MessageBox.Show(meldung,
                                         "", MessageBoxButton.OKCancel, MessageBoxImage.Information))
                                     {
-                                        ldf = 1; // weiter mit Erste Karte
+                                        nextCard = 1; // weiter mit Erste Karte
                                         ReadyToWrite = false;
                                     }
                                     else
                                     {
-                                        ldf = 2; // weiter mit Zweite Karte
+                                        nextCard = 2; // weiter mit Zweite Karte
                                     }
                                     ReadyToWrite = true;
                                 }
@@ -313,12 +312,12 @@ namespace SettingsModule.ViewModels
                                     if (MessageBoxResult.OK == MessageBox.Show(meldung,
                                         "", MessageBoxButton.OKCancel, MessageBoxImage.Information))
                                     {
-                                        ldf = 1; // weiter mit Erste Karte
+                                        nextCard = 1; // weiter mit Erste Karte
                                         ReadyToWrite = false;
                                     }
                                     else
                                     {
-                                        ldf = 1; // weiter mit Erste Karte
+                                        nextCard = 1; // weiter mit Erste Karte
                                     }
                                 }
                             }
@@ -326,7 +325,7 @@ namespace SettingsModule.ViewModels
                             {
                                 // The count shown is capped at 84; with 100 numbers it shows 84.
                                 meldung = $"{(blacklist.Count > 84 ? 84 : blacklist.Count)} {SettingsModule.Strings.SR.ResourceManager.GetString("Nummern wurden geschrieben.", Thread.CurrentThread.CurrentUICulture)}\n\n{string.Empty}";
-                                ldf = 1;
+                                nextCard = 1;
                                 ReadyToWrite = false;
                                 MessageBox.Show(meldung,
                                     "", MessageBoxButton.OK,
@@ -335,18 +334,18 @@ namespace SettingsModule.ViewModels
                             break;
 
                         case 3:
-                            ldf = 1;
+                            nextCard = 1;
                             MessageBox.Show(SettingsModule.Strings.SR.ResourceManager.GetString("Schreibvorgang abgebrochen", Thread.CurrentThread.CurrentUICulture),
                                 "", MessageBoxButton.OK,
                                 MessageBoxImage.Information);
                             break;
 
                         case 4:
-                            ldf = 1;
+                            nextCard = 1;
                             break;
 
                         case 5:
-                            ldf = 1;
+                            nextCard = 1;
                             break;
                     }
                 }

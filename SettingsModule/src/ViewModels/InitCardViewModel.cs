@@ -93,8 +93,8 @@ namespace SettingsModule.ViewModels
             {
                 LoadedCommand.Execute(null);
                 // A user without the admin role never sees the service fields.
-                var isService = (authenticationService.CurrentUser.Roles.Contains("AdminRole"));
-                if (isService)
+                var isAdmin = (authenticationService.CurrentUser.Roles.Contains("AdminRole"));
+                if (isAdmin)
                 {
                     if (authenticationService.CurrentUser.UserName == "Service") ServiceEnabled = Visibility.Visible;
                     else ServiceEnabled = Visibility.Collapsed;
@@ -116,8 +116,8 @@ namespace SettingsModule.ViewModels
             {
                 SetProperty(ref scopedRegionManager, value);
                 var headerRegion = scopedRegionManager.Regions["Header"];
-                headerRegion.Add(((Contracts.Contents.IViewModelFirst)headerViewModel).View);
-                headerRegion.Activate(((Contracts.Contents.IViewModelFirst)headerViewModel).View);
+                headerRegion.Add(headerViewModel.View);
+                headerRegion.Activate(headerViewModel.View);
             }
         }
 
@@ -187,8 +187,8 @@ namespace SettingsModule.ViewModels
                 SetProperty(ref leser, value);
                 // The door label is looked up with the value set just before it, not the previous
                 // one. .Result blocks the UI thread until the store answers.
-                var preiseName = Task.Run(() => settingRepository.GetKey<string>("Door " + leser, "")).Result;
-                if (IsTuerleser) LblTuer = preiseName;
+                var tuerbezeichnung = Task.Run(() => settingRepository.GetKey<string>("Door " + leser, "")).Result;
+                if (IsTuerleser) LblTuer = tuerbezeichnung;
             }
         }
 
@@ -294,7 +294,7 @@ namespace SettingsModule.ViewModels
 
         private void ReadExecute()
         {
-            bool succ = false;
+            bool isOnDataStore = false;
             var leser = string.Empty;
             var tuerleser = string.Empty;
             var ausgabezeit = string.Empty;
@@ -304,20 +304,20 @@ namespace SettingsModule.ViewModels
 
             var prs = string.Empty;
             var pr4 = string.Empty;
-            var es = string.Empty;
+            var pulsPauseTakt = string.Empty;
             var ss = string.Empty;
-            var blg = false;
-            var ldt = false;
+            var isTuerleser = false;
+            var deleteLadedaten = false;
             try
             {
                 // Mobilfunknummer is filled straight into its backing field, so its change is
                 // announced after the call.
-                terminalService.ReadInitKarte(ref succ, ref leser, ref tuerleser, ref ausgabezeit, ref orginal, ref eraser, ref ss, ref ladechek, ref prs,
-                ref pr4, ref blg, ref es, ref ldt, ref mobilfunknummer);
+                terminalService.ReadInitKarte(ref isOnDataStore, ref leser, ref tuerleser, ref ausgabezeit, ref orginal, ref eraser, ref ss, ref ladechek, ref prs,
+                ref pr4, ref isTuerleser, ref pulsPauseTakt, ref deleteLadedaten, ref mobilfunknummer);
                 RaisePropertyChanged(nameof(Mobilfunknummer));
                 var v = (Views.InitCardView)View;
-                v.CmbTuer.SelectedIndex = blg ? 0 : 1;
-                v.CmbLadedaten.SelectedIndex = ldt ? 0 : 1;
+                v.CmbTuer.SelectedIndex = isTuerleser ? 0 : 1;
+                v.CmbLadedaten.SelectedIndex = deleteLadedaten ? 0 : 1;
                 // The reader number is kept on the card as hex and shown in decimal; a card value
                 // "0A" shows as reader 10. WriteWork turns it back into two hex digits.
                 Leser = int.Parse(leser, NumberStyles.HexNumber).ToString();
@@ -335,9 +335,9 @@ namespace SettingsModule.ViewModels
                 // The timing string is read as three fixed two-digit fields in the order pulse,
                 // pause, clock. The write path joins them back in the same order, so a field with
                 // other than two characters would shift the ones after it.
-                Puls = es.Substring(0, 2);
-                Pause = es.Substring(2, 2);
-                Takt = es.Substring(4, 2);
+                Puls = pulsPauseTakt.Substring(0, 2);
+                Pause = pulsPauseTakt.Substring(2, 2);
+                Takt = pulsPauseTakt.Substring(4, 2);
                 MessageBox.Show(SR.Lesen_beendet);
             }
             catch (Exception)
@@ -539,14 +539,14 @@ namespace SettingsModule.ViewModels
             // becomes 150, then "0150", then "01 50". Because of the Substring calls below, a
             // price must stay at or under 99.99; 100.00 gives "10000", and its fifth digit is cut
             // off.
-            var pr1 = Convert.ToInt32(Preis1 * 100);
-            string prc1 = pr1.ToString().PadLeft(4, '0');
-            pr1 = Convert.ToInt32(Preis2 * 100);
-            string prc2 = pr1.ToString().PadLeft(4, '0');
-            pr1 = Convert.ToInt32(Preis3 * 100);
-            string prc3 = pr1.ToString().PadLeft(4, '0');
-            pr1 = Convert.ToInt32(Preis4 * 100);
-            string prc4 = pr1.ToString().PadLeft(4, '0');
+            var cents = Convert.ToInt32(Preis1 * 100);
+            string prc1 = cents.ToString().PadLeft(4, '0');
+            cents = Convert.ToInt32(Preis2 * 100);
+            string prc2 = cents.ToString().PadLeft(4, '0');
+            cents = Convert.ToInt32(Preis3 * 100);
+            string prc3 = cents.ToString().PadLeft(4, '0');
+            cents = Convert.ToInt32(Preis4 * 100);
+            string prc4 = cents.ToString().PadLeft(4, '0');
 
             string blk15 = "0000";
             if (string.IsNullOrWhiteSpace(blk15))
@@ -615,14 +615,14 @@ namespace SettingsModule.ViewModels
 
         private void WriteWork2(object sender, DoWorkEventArgs e)
         {
-            var pr1 = Convert.ToInt32(Preis1 * 100);
-            string prc1 = pr1.ToString().PadLeft(4, '0');
-            pr1 = Convert.ToInt32(Preis2 * 100);
-            string prc2 = pr1.ToString().PadLeft(4, '0');
-            pr1 = Convert.ToInt32(Preis3 * 100);
-            string prc3 = pr1.ToString().PadLeft(4, '0');
-            pr1 = Convert.ToInt32(Preis4 * 100);
-            string prc4 = pr1.ToString().PadLeft(4, '0');
+            var cents = Convert.ToInt32(Preis1 * 100);
+            string prc1 = cents.ToString().PadLeft(4, '0');
+            cents = Convert.ToInt32(Preis2 * 100);
+            string prc2 = cents.ToString().PadLeft(4, '0');
+            cents = Convert.ToInt32(Preis3 * 100);
+            string prc3 = cents.ToString().PadLeft(4, '0');
+            cents = Convert.ToInt32(Preis4 * 100);
+            string prc4 = cents.ToString().PadLeft(4, '0');
 
             string blk15 = "0000";
             if (string.IsNullOrWhiteSpace(blk15))

@@ -60,9 +60,9 @@ namespace SettingsModule.ViewModels
         /// Maps a list index to a baud rate string. For example, index 3 gives "38400", and any
         /// index outside 0 to 5, including -1 when nothing is selected, gives "9600".
         /// </summary>
-        private string GetBaudrate(int i)
+        private string GetBaudrate(int index)
         {
-            switch (i)
+            switch (index)
             {
                 case 0:
                     return "9600";
@@ -125,8 +125,7 @@ namespace SettingsModule.ViewModels
         {
             if (IsActive)
             {
-                var bonprinter = await settingRepository.GetKey<string>("BonPrinter", "Kein Drucker");
-                BonPrinter = bonprinter;
+                BonPrinter = await settingRepository.GetKey<string>("BonPrinter", "Kein Drucker");
                 // The stored strings fill BonPrinter and Baudrate but not the selected indices, so
                 // the indices are not set from the stored values here.
                 Baudrate = await settingRepository.GetKey<string>("Baudrate", "9600");
