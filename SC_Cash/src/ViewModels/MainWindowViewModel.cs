@@ -128,7 +128,6 @@ public class MainWindowViewModel : ViewModelBase, IDisposable
         this.configuration = configuration;
 
         SoftwareVersion = this.appController.SoftwareVersion;
-        SoftwareVersion = this.appController.SoftwareVersion;
         LicenseKey = this.appController.LicenseKey;
 
 
@@ -657,7 +656,7 @@ public class MainWindowViewModel : ViewModelBase, IDisposable
         _region.RemoveAll();
         loginViewModel.IsVisible = Visibility.Visible;
 
-        IRegionManager scopedRegionManager = _region.Add(loginViewModel.View);
+        _region.Add(loginViewModel.View);
 
         if(authenticationService is null)
             InitAuthentificationService();
@@ -708,16 +707,14 @@ public class MainWindowViewModel : ViewModelBase, IDisposable
             task = Task.Factory.StartNew(
                 () =>
                 {
-                    var t = File.ReadAllBytes("Templates\\Animation.xaml");
+                    var bytes = File.ReadAllBytes("Templates\\Animation.xaml");
 
                     using var sMem = new MemoryStream();
-                    sMem.Write(t, 0, t.Length);
+                    sMem.Write(bytes, 0, bytes.Length);
                     sMem.Flush();
                     sMem.Seek(0, SeekOrigin.Begin);
 
-                    var res = XamlReader.Load(sMem);
-
-                    ContentAnimation = res;
+                    ContentAnimation = XamlReader.Load(sMem);
                 },
                 CancellationToken.None,
                 TaskCreationOptions.None,
