@@ -25,13 +25,11 @@ namespace DataLayer.Repositories
 
         public IQueryable<BelegeExtended> FindAll()
         {
-            var belege = collection.AsQueryable();
-            return belege;
+            return collection.AsQueryable();
         }
         public IQueryable<BelegeExtended> FindByCondition(Expression<Func<BelegeExtended, bool>> expression)
         {
-            var belege = collection.AsQueryable().Where(expression);
-            return belege;
+            return collection.AsQueryable().Where(expression);
         }
         /// <summary>
         /// async void: callers cannot await these writes, and exceptions thrown after the first

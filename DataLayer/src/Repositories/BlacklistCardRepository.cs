@@ -25,14 +25,12 @@ namespace DataLayer.Repositories
 
         public IQueryable<BlacklistCard> FindAll()
         {
-            var card = collection.AsQueryable();
-            return card;
+            return collection.AsQueryable();
         }
 
         public IQueryable<BlacklistCard> FindByCondition(Expression<Func<BlacklistCard, bool>> expression)
         {
-            var card = collection.AsQueryable().Where(expression);
-            return card;
+            return collection.AsQueryable().Where(expression);
         }
 
         public async void Insert(BlacklistCard entity) => await entity.SaveAsync();
@@ -51,8 +49,7 @@ namespace DataLayer.Repositories
         /// </summary>
         public async Task<BlacklistCard> FindById(string id)
         {
-            var q = await DB.Find<BlacklistCard>().MatchID(id).ExecuteSingleAsync();
-            return q;
+            return await DB.Find<BlacklistCard>().MatchID(id).ExecuteSingleAsync();
         }
 
         public IMongoCollection<BlacklistCard> GetCollection()

@@ -67,8 +67,7 @@ namespace DataLayer.Repositories
         /// </summary>
         public async Task<List<BelegeExtended>> GetBelegeExtended()
         {
-            var belegExtended = await DB.Find<BelegeExtended>().Sort(t => t.Descending(u =>u.Data.BookingDate)).ExecuteAsync();
-            return belegExtended;
+            return await DB.Find<BelegeExtended>().Sort(t => t.Descending(u =>u.Data.BookingDate)).ExecuteAsync();
         }
 
         /// <summary>

@@ -27,13 +27,11 @@ namespace DataLayer.Repositories
         }
         public IQueryable<Customer> FindAll()
         {
-            var customers = customerCollection.AsQueryable();
-            return customers;
+            return customerCollection.AsQueryable();
         }
         public IQueryable<Customer> FindByCondition(Expression<Func<Customer, bool>> expression)
         {
-            var customers = customerCollection.AsQueryable().Where(expression);
-            return customers;
+            return customerCollection.AsQueryable().Where(expression);
         }
         public async void Insert(Customer entity) => await entity.SaveAsync();
 
@@ -81,8 +79,7 @@ namespace DataLayer.Repositories
                     await customer.SaveAsync();
                 }
             }
-            var c = await DB.Find<Customer>().Match(t => t.CustomerId == customerId).ExecuteSingleAsync();
-            return c;
+            return await DB.Find<Customer>().Match(t => t.CustomerId == customerId).ExecuteSingleAsync();
         }
         public IMongoCollection<Customer> GetCollection() => customerCollection;
 
@@ -147,8 +144,7 @@ namespace DataLayer.Repositories
         public async Task<Customer> GetCustomerObjByCard(string cardNumber)
         {
             var filter = Builders<Customer>.Filter.ElemMatch(p => p.Cards, c => c.CardNumber == cardNumber);
-            Customer customer = await DB.Collection<Customer>().Find(filter).Limit(1).SingleOrDefaultAsync();
-            return customer;
+            return await DB.Collection<Customer>().Find(filter).Limit(1).SingleOrDefaultAsync();
         }
 
         /// <summary>

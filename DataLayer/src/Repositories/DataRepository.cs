@@ -50,11 +50,9 @@ public class DataRepository : IDataRepository
 
     public async Task<Data> FindById(string id)
     {
-        var data =  await DB.Find<Data>()
+        return await DB.Find<Data>()
               .MatchID(id)
               .ExecuteSingleAsync();
-
-        return data;
     }
 
     public IMongoCollection<Data> GetCollection()

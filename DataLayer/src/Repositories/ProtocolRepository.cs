@@ -64,10 +64,7 @@ public class ProtocolRepository : IProtocolRepository
             var inr = p.Number;
             if(inr != null)
             {
-                long? nr = inr;
-                long count = 1L;
-                // A null Number cannot get here, so this is simply Number + 1.
-                inr = ((nr != null) ? new long?(nr.GetValueOrDefault() + count) : default(long?));
+                inr++;
                 p.Number = inr;
                 p.IsDataCard = true;
                 await p.SaveAsync();

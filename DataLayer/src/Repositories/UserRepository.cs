@@ -103,9 +103,7 @@ public class UserRepository : IUserRepository
         }
 
         // IDs are strings, so this is text order: "10" sorts before "2".
-        var result = collection.AsQueryable().OrderBy(x => x.ID).ToList();
-
-        return result;
+        return collection.AsQueryable().OrderBy(x => x.ID).ToList();
     }
 
     /// <summary>
