@@ -113,11 +113,11 @@ namespace CardBackModule.ViewModels
         {
             string funktion = "31";
             cardNumber = string.Empty;
-            bool pin = false;
+            bool error = false;
             // Preset to "31 12 99" before the terminal overwrites it by ref.
             gueltigkeit = $"{31:00} {12:00} {99:00}";
             cent = 0;
-            var result = terminalService.GetCardData(out cardNumber, out funktion, out pin, out gueltigkeit, out cent);
+            terminalService.GetCardData(out cardNumber, out funktion, out error, out gueltigkeit, out cent);
             return funktion;
         }
 
@@ -141,7 +141,7 @@ namespace CardBackModule.ViewModels
                     // If the read throws, cent stays 0, so the flow goes on with a zero balance.
                     try
                     {
-                        var retData = GetCardData(out gultigkeit, out cent);
+                        GetCardData(out gultigkeit, out cent);
 
                         Text = CardBackModule.Strings.SR.Mitglied;
                     }
@@ -231,7 +231,7 @@ namespace CardBackModule.ViewModels
                     data.DataType = "Q";
                     data.CardIdentifier = "31";
                     data.BookingValue = -decimal.Parse(Payment);
-                    data.NewCardValue = new decimal?(0.00M);
+                    data.NewCardValue = 0.00M;
                     data.User = authenticationService.CurrentUser;
                     // Order: clear the card, store the booking, write the receipt, then unlink the
                     // card. A failed card write stops here, so nothing is booked for a card that keeps
@@ -337,7 +337,7 @@ namespace CardBackModule.ViewModels
 
             string template = AppDomain.CurrentDomain.BaseDirectory + "\\Templates\\Buchungsbeleg.pdf";
             string file = $"{path}{data.CardNumber}-{DateTime.Now:yyyy-MM-dd_HH-mm-ss}.pdf";
-            string files = $"{data.CardNumber}-{DateTime.Now:yyyy-MM-dd_HH-mm-ss}.pdf";
+            string fileName = $"{data.CardNumber}-{DateTime.Now:yyyy-MM-dd_HH-mm-ss}.pdf";
 
             // The template is read from the Templates folder next to the executable. The filled
             // copy goes to the new file.
@@ -382,7 +382,7 @@ namespace CardBackModule.ViewModels
             var storage = cardService.Database.FileStorage;
             // Stored per year under the cardreturn folder with the same file name as the local
             // copy.
-            storage.Upload($"$/cardreturn/{DateTime.Today.Year}/{files}", file);
+            storage.Upload($"$/cardreturn/{DateTime.Today.Year}/{fileName}", file);
         }
 
         /// <summary>
