@@ -98,7 +98,7 @@ public class SepaDirectDebit : ISepa
             }
             catch
             {
-                new Action(() => MessageBox.Show("Bundesbank Datendatei konnte nicht geladen werden!"))();
+                MessageBox.Show("Bundesbank Datendatei konnte nicht geladen werden!");
                 return;
             }
 
@@ -117,7 +117,6 @@ public class SepaDirectDebit : ISepa
             if (bankIn.Iban.Length > 0 && bankIn.Bic.Length > 0)
             {
                 newDTAUSFile3 = WriteHeaderC(ref newDTAUSFile3, @record.Customer.Name, bankIn.Iban.Substring(4, 8), bankIn.Iban.Substring(12), PaymentString, RefNum, "Rg. " + @record.InvoiceNumber.Number);
-                bool b_Datensatz_C_vorhanden = true;
             }
     }
 
@@ -148,11 +147,11 @@ public class SepaDirectDebit : ISepa
             verwendungsZweck = verwendungsZweck.Substring(0, 27);
         }
 
-        var strScheinSchein = lieferscheinnr;
-        strScheinSchein = strScheinSchein.ToUpper();
-        if (strScheinSchein.Length > 27)
+        var lieferschein = lieferscheinnr;
+        lieferschein = lieferschein.ToUpper();
+        if (lieferschein.Length > 27)
         {
-            strScheinSchein = strScheinSchein.Substring(0, 27);
+            lieferschein = lieferschein.Substring(0, 27);
         }
         // The sender's bank code and account number are taken from its IBAN like the customer's.
         var senderIban = address.Iban.Replace(" ", "").Trim();
@@ -178,7 +177,7 @@ public class SepaDirectDebit : ISepa
         sb.Append("  ");
         sb.Append("01");
         sb.Append("02");
-        sb.Append(strScheinSchein.Trim().PadRight(27, ' '));
+        sb.Append(lieferschein.Trim().PadRight(27, ' '));
         sb.Append("  ");
         sb.Append("                           ");
         sb.Append("           ");
@@ -194,10 +193,7 @@ public class SepaDirectDebit : ISepa
         out SepaDirectDebitPaymentInformation sepaDirectDebitPaymentInformation, string idStapel, string IBAN, string BIC)
     {
 
-        SepaWellKnownMessageInfos myWellKnownMessageInfos1;
-        myWellKnownMessageInfos1 = 0;
-        myWellKnownMessageInfos1 = SepaWellKnownMessageInfos.Pain_008_001_02;
-        SepaMessageInfo myMessageInfo1 = SepaMessageInfo.Create(myWellKnownMessageInfos1);
+        SepaMessageInfo myMessageInfo1 = SepaMessageInfo.Create(SepaWellKnownMessageInfos.Pain_008_001_02);
 
         // Create Message Root Item
         SepaDirectDebitPaymentInitiation aPain =
@@ -229,8 +225,6 @@ public class SepaDirectDebit : ISepa
             aPain.PaymentInformations.Add(sepaDirectDebitPaymentInformation);
 
             // Create Document with Message
-            SepaDocument aDocument = new SepaDocument(myMessageInfo1, aPain);
-
-            return aDocument;
+            return new SepaDocument(myMessageInfo1, aPain);
     }
 }
