@@ -69,7 +69,7 @@ public class LocExtension : MarkupExtension
 
         // Base "Contracts.Strings.SR" and name "Ja" give the path "[Contracts.Strings.SR.Ja]".
         // OneWay lets a Language change refresh the text.
-        Binding b = new()
+        Binding binding = new()
         {
             Mode = BindingMode.OneWay,
             Path = new PropertyPath($"[{resourceManagerBaseName}.{StringName}]"),
@@ -77,6 +77,6 @@ public class LocExtension : MarkupExtension
             FallbackValue = StringName
         };
 
-        return b.ProvideValue(serviceProvider);
+        return binding.ProvideValue(serviceProvider);
     }
 }

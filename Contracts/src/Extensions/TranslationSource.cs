@@ -48,8 +48,7 @@ public class TranslationSource : INotifyPropertyChanged
     public static Tuple<string, string> SplitName(string local)
     {
         int lastDot = local.LastIndexOf(".", StringComparison.Ordinal);
-        var res = new Tuple<string, string>(local[..lastDot], local[(lastDot + 1)..]);
-        return res;
+        return new Tuple<string, string>(local[..lastDot], local[(lastDot + 1)..]);
     }
 
     private readonly Dictionary<string, ResourceManager> resourceManagerDictionary = new();
