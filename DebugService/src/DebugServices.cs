@@ -49,22 +49,20 @@ namespace DebugService
         private string GetCurrentMethodName()
         {
             var st = new StackTrace();
-            var stackFrames = st.GetFrames();
             // Frame 0 is this method itself, so frame 1 is the method that called it.
             var stackFrame = st.GetFrame(1); // 1 = der Aufrufer der aktuellen Methode
-            var methodName = stackFrame.GetMethod();
-            return methodName.Name;
+            var method = stackFrame.GetMethod();
+            return method.Name;
         }
 
-        private string GetStackFrames()
+        private string GetCallerBaseTypeName()
         {
             var st = new StackTrace();
-            var stackFrames = st.GetFrames();
             var stackFrame = st.GetFrame(1); // 1 = der Aufrufer der aktuellen Methode
-            var methodName = stackFrame.GetMethod();
+            var method = stackFrame.GetMethod();
             // Returns the base type name of the caller's declaring type; null for types without a
             // base type or frames without one.
-            return methodName.DeclaringType?.BaseType?.Name;
+            return method.DeclaringType?.BaseType?.Name;
         }
 
         private CallHierarchyInfo GetCallHierarchy()
