@@ -103,14 +103,14 @@ namespace StatisticModule.ViewModels
             get => _selectedDate1;
             set
             {
-                SetProperty(ref (_selectedDate1), value);
+                SetProperty(ref _selectedDate1, value);
                 SelectedDate2 = _selectedDate1;
             }
         }
         public DateTime SelectedDate2 { get => _selectedDate2; set => SetProperty(ref _selectedDate2, value); }
-        public string? SelectedMonth { get => _selectedMonth; set => SetProperty(ref (_selectedMonth), value); }
-        public int SelectedYear { get => _selectedYear; set => SetProperty(ref (_selectedYear), value); }
-        public string? Card2 { get => _card2; set => SetProperty(ref (_card2), value); }
+        public string? SelectedMonth { get => _selectedMonth; set => SetProperty(ref _selectedMonth, value); }
+        public int SelectedYear { get => _selectedYear; set => SetProperty(ref _selectedYear, value); }
+        public string? Card2 { get => _card2; set => SetProperty(ref _card2, value); }
         /// <summary>
         /// Setting the first card also copies it to the second card, so a single card number
         /// searches just that card. Set Card2 afterwards to widen the range.
@@ -127,19 +127,19 @@ namespace StatisticModule.ViewModels
         public string CostType { get => _costType; set => SetProperty(ref _costType, value); }
         public List<string> CostTypes { get => _costTypes; set => SetProperty(ref _costTypes, value); }
 
-        public int SumVisitor { get => _sumVisitor; set => SetProperty(ref (_sumVisitor), value); }
-        public int SumInfo { get => _sumInfo; set => SetProperty(ref (_sumInfo), value); }
-        public int SumGoes { get => _sumGoes; set => SetProperty(ref (_sumGoes), value); }
-        public int SumComes { get => _sumComes; set => SetProperty(ref (_sumComes), value); }
-        public string? SumSales { get => _sumSales; set => SetProperty(ref (_sumSales), value); }
-        public string? SumPayments { get => _sumPayments; set => SetProperty(ref (_sumPayments), value); }
-        public string? Saldo { get => _saldo; set => SetProperty(ref (_saldo), value); }
-        public int Anzahl { get => _anzahl; set => SetProperty(ref (_anzahl), value); }
-        public string? SumBonus { get => _sumBonus; set => SetProperty(ref (_sumBonus), value); }
-        public string? SumAufbuchungen { get => _sumAufbuchungen; set => SetProperty(ref (_sumAufbuchungen), value); }
+        public int SumVisitor { get => _sumVisitor; set => SetProperty(ref _sumVisitor, value); }
+        public int SumInfo { get => _sumInfo; set => SetProperty(ref _sumInfo, value); }
+        public int SumGoes { get => _sumGoes; set => SetProperty(ref _sumGoes, value); }
+        public int SumComes { get => _sumComes; set => SetProperty(ref _sumComes, value); }
+        public string? SumSales { get => _sumSales; set => SetProperty(ref _sumSales, value); }
+        public string? SumPayments { get => _sumPayments; set => SetProperty(ref _sumPayments, value); }
+        public string? Saldo { get => _saldo; set => SetProperty(ref _saldo, value); }
+        public int Anzahl { get => _anzahl; set => SetProperty(ref _anzahl, value); }
+        public string? SumBonus { get => _sumBonus; set => SetProperty(ref _sumBonus, value); }
+        public string? SumAufbuchungen { get => _sumAufbuchungen; set => SetProperty(ref _sumAufbuchungen, value); }
         public string DataType { get => _dataType; set => SetProperty(ref _dataType, value); }
         public List<string> DataTypes { get => _dataTypes; set => SetProperty(ref _dataTypes, value); }
-        public bool IsSelectedTab { get => _isSelectedTab; set => SetProperty(ref (_isSelectedTab), value); }
+        public bool IsSelectedTab { get => _isSelectedTab; set => SetProperty(ref _isSelectedTab, value); }
 
         /// <summary>
         /// Setting this list recalculates every money total, so the value must not be null. "C"
@@ -151,7 +151,7 @@ namespace StatisticModule.ViewModels
             get => _recordList;
             set
             {
-                SetProperty(ref (_recordList), value);
+                SetProperty(ref _recordList, value);
 
                 SumAufbuchungen = $"{_recordList.Where(t => t.DataType != "C").Sum(t => t.BookingValue):C2}";
                 SumPayments = $"{_recordList.Where(t => t.DataType == "C").Sum(t => t.BookingValue):C2}";
@@ -165,8 +165,8 @@ namespace StatisticModule.ViewModels
             }
         }
 
-        public string? CritFromDate { get => _critFromDate; set => SetProperty(ref (_critFromDate), value); }
-        public string? CritTillDate { get => _critTillDate; set => SetProperty(ref (_critTillDate), value); }
+        public string? CritFromDate { get => _critFromDate; set => SetProperty(ref _critFromDate, value); }
+        public string? CritTillDate { get => _critTillDate; set => SetProperty(ref _critTillDate, value); }
 
 
         public ICommand CloseListCommand => _closeListCommand ?? (_closeListCommand = new DelegateCommand(ExecuteCloseListCommand));
@@ -176,8 +176,8 @@ namespace StatisticModule.ViewModels
         public ICommand PrintListCommand => _printListCommand ?? (_printListCommand = new DelegateCommand(ExecutePrintListCommand));
         public ICommand UnloadedCommand => _unloadedCommand ?? (_unloadedCommand = new DelegateCommand(ExecuteUnloadedCommand));
         public ICommand ClearSelectionCommand => _clearSelectionCommand ?? (_clearSelectionCommand = new DelegateCommand(ExecuteClearSelectionCommand));
-        public List<int>? ListYears { get => _listYears; set => SetProperty(ref (_listYears), value); }
-        public List<string>? ListMonths { get => _listMonths; set => SetProperty(ref (_listMonths), value); }
+        public List<int>? ListYears { get => _listYears; set => SetProperty(ref _listYears, value); }
+        public List<string>? ListMonths { get => _listMonths; set => SetProperty(ref _listMonths, value); }
 
         /// <summary>
         /// Clears only the checkboxes. Card numbers, cost type, data type, name and user keep their
@@ -624,8 +624,8 @@ namespace StatisticModule.ViewModels
         {
             try
             {
-                var myobj = _container.Resolve<IDataGridExcelTools>();
-                myobj.ExportToExcel(RecordList!);
+                var excelTools = _container.Resolve<IDataGridExcelTools>();
+                excelTools.ExportToExcel(RecordList!);
             }
             catch (Exception)
             {

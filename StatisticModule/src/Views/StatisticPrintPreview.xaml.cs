@@ -125,13 +125,12 @@ public partial class StatisticPrintPreview : UserControl
     /// </summary>
     private static TextBlock CreateTextBlockRow()
     {
-        var txt = new TextBlock()
+        return new TextBlock()
         {
             HorizontalAlignment = HorizontalAlignment.Left,
             FontSize = 12,
 
         };
-        return txt;
     }
 
     private void SetColumnUser(TextBlock txt, Data data)

@@ -30,9 +30,9 @@ public partial class PrintStatisticViewer : Window
         this.appController = appController;
         InitializeComponent();
 
-        var x = new StatisticSchein(appController);
+        var schein = new StatisticSchein(appController);
 
-        documentViewer1.Document = x.CreateDocument(results, 1, statistikName);
+        documentViewer1.Document = schein.CreateDocument(results, 1, statistikName);
     }
 
 

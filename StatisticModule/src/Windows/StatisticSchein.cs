@@ -86,7 +86,7 @@ public class StatisticSchein
 
 
         //Zähle die Einträge in der Statistik
-        var value = daten.Count();
+        var entryCount = daten.Count();
 
         //Rechne Gesamt Summe aller Beträge
         decimal saldo;
@@ -104,27 +104,25 @@ public class StatisticSchein
 
 
         //Rechne die Summe der EC-Beträge
+        decimal ec;
+        try
+        {
+            ec = daten.Where(em => em.CostType == "EC").Sum(em => em.PaymentValue ?? 0.00m);
+        }
+        catch (Exception exc)
+        {
+            ec = 0.00m;
+        }
+
+        //Rechne die Summe der Barbeträge
         decimal bar;
         try
         {
-            // bar holds the EC sum and is later passed as the ec argument; b holds the B sum and
-            // is passed as bar.
-            bar = daten.Where(em => em.CostType == "EC").Sum(em => em.PaymentValue ?? 0.00m);
+            bar = daten.Where(em => em.CostType == "B").Sum(em => em.PaymentValue ?? 0.00m);
         }
         catch (Exception exc)
         {
             bar = 0.00m;
-        }
-
-        //Rechne die Summe der Barbeträge
-        decimal b;
-        try
-        {
-            b = daten.Where(em => em.CostType == "B").Sum(em => em.PaymentValue ?? 0.00m);
-        }
-        catch (Exception exc)
-        {
-            b = 0.00m;
         }
         //Rechne die Summe der CR-Beträge
         decimal cr;
@@ -159,17 +157,15 @@ public class StatisticSchein
         }
 
         //ist die Anzahl größer 0 wird ein Bericht gedruckt
-        if (value > 0)
+        if (entryCount > 0)
         {
             //Anzahl der Seiten
-            double abstand = Math.Ceiling(value / LABELS_PER_SHEET);
+            double pageCount = Math.Ceiling(entryCount / LABELS_PER_SHEET);
 
             //Fülle den Artikel in den Eintrag ein
             int count = 0;
-            for (int i = 0; i < abstand; i++)
+            for (int i = 0; i < pageCount; i++)
             {
-                int copies2 = (int)copies;
-
                 List<Data> tempList = new List<Data>();
 
                 // Example: 120 entries give 3 pages with 55, 55 and 10 entries; the break stops at
@@ -179,17 +175,17 @@ public class StatisticSchein
                     if (y > daten.Count - 1) break;
                     tempList.Add(daten[y]);
                 }
-                count += 55;
+                count += (int)LABELS_PER_SHEET;
 
                 // The totals cover the whole list, not this page; only the last page, where i ==
-                // abstand - 1, shows them.
-                for (int y = 0; y < copies2; y++)
+                // pageCount - 1, shows them.
+                for (int y = 0; y < copies; y++)
                 {
                     var pagecontent = new PageContent();
                     var fixedPage = CreatePage();
 
                     // Hier wird der Elternteil angelegt
-                    var zettel = new StatisticPrintPreview(tempList,i+1, statistikName,saldo,i == abstand-1,(int) abstand,bar,b,cr,m,r);
+                    var zettel = new StatisticPrintPreview(tempList,i+1, statistikName,saldo,i == pageCount-1,(int) pageCount,ec,bar,cr,m,r);
                     FixedPage.SetLeft(zettel, SIDE_MARGIN);
                     FixedPage.SetTop(zettel, TOP_MARGIN);
 
