@@ -17,7 +17,7 @@ public partial class FrmAuswahl : Window
         LblTitle.Content =  SR.Bitte_wählen_;
         LblMitglied.Content = SR.Mitglied;
         LblPro.Content = SR.Pro;
-        LblNurAnzeigen.Content = SR.Nur_anzeigen; ;
+        LblNurAnzeigen.Content = SR.Nur_anzeigen;
     }
     private void Gast_OnChecked(object sender, RoutedEventArgs e)
     {

@@ -40,8 +40,7 @@ public partial class TuerleserWindow : Window
         {
             // Door names come from the setting keys "Door 1" to "Door 16", with an empty default.
             var doorContent = await DataService.GetKey<string>($"Door {i}", "");
-            bool isActive = true;
-            UpdateDoorControl(i, doorContent, isActive);
+            UpdateDoorControl(i, doorContent, true);
         }
     }
 
@@ -59,34 +58,31 @@ public partial class TuerleserWindow : Window
         // Relies on the XAML names LblTuerN and radDoorNYes. If either is missing, that row is
         // skipped without an error.
         if (FindName($"LblTuer{doorIndex}") is Label lblDoor && 
-            FindName($"radDoor{doorIndex}Yes") is RadioButton chkDoor)
+            FindName($"radDoor{doorIndex}Yes") is RadioButton radDoor)
         {
             lblDoor.IsEnabled = !shouldDisable;
             lblDoor.Content = content;
-            chkDoor.IsEnabled = !shouldDisable;
-            chkDoor.IsChecked = isChecked;
+            radDoor.IsEnabled = !shouldDisable;
+            radDoor.IsChecked = isChecked;
         }
     }
 
     private async void Button_Click(object sender, RoutedEventArgs e)
     {
         var bytes = new byte[16] { 255, 255, 255, 255, 255, 255, 255, 255, 255, 255, 255, 255, 255, 255, 255, 255 };
-        var j = 0;
 
         for (var i = 1; i <= 16; i++)
         {
-            var tuer = "Door";
-            var key = await DataService.GetKey<string>($"{tuer} {i}", "");
-            var isActive = !string.IsNullOrWhiteSpace(key);
-            var checkbox = GetRadioButton(i);
+            var doorName = await DataService.GetKey<string>($"Door {i}", "");
+            var isActive = !string.IsNullOrWhiteSpace(doorName);
+            var radioButton = GetRadioButton(i);
 
-            // The choice must be read before SetCheckboxState overwrites the button.
-            if (IsChecked(checkbox))
+            // The choice must be read before SetRadioButtonState overwrites the button.
+            if (IsChecked(radioButton))
             {
                 UpdateBytes(bytes, (byte)i);
-                j++;
             }
-            SetCheckboxState(checkbox, isActive);
+            SetRadioButtonState(radioButton, isActive);
         }
 
         // Checked doors fill the slots from index 0, and the reversal moves them to the end. For
@@ -119,7 +115,7 @@ public partial class TuerleserWindow : Window
 
     private bool IsChecked(RadioButton radiobox) => radiobox.IsChecked.GetValueOrDefault(false);
 
-    private void SetCheckboxState(RadioButton radioButton, bool isActive) => radioButton.IsChecked = isActive;
+    private void SetRadioButtonState(RadioButton radioButton, bool isActive) => radioButton.IsChecked = isActive;
 
     /// <summary>
     /// Writes the value into the first 255 slot. If no slot is left, the value is dropped. Sixteen
