@@ -26,12 +26,12 @@ namespace BookingReceipt.Receipts.CashModule
         private readonly IDebugServices debugServices;
         private readonly ISettingRepository settingRepository;
 
-        private PdfSharpCore.Pdf.PdfDocument pdf;
-        private PdfSharpCore.Drawing.XGraphics gfx;
-        private PdfSharpCore.Drawing.XFont font;
-        private PdfSharpCore.Drawing.XFont fontNormal;
+        private PdfDocument pdf;
+        private XGraphics gfx;
+        private XFont font;
+        private XFont fontNormal;
         private Data d;
-        private PdfSharpCore.Drawing.XFont fontHeader;
+        private XFont fontHeader;
 
         /// <summary>
         /// Negative indent. Left-hand text uses Math.Abs of it, so it sits 75 points in from the
@@ -53,7 +53,7 @@ namespace BookingReceipt.Receipts.CashModule
             this.debugServices = debugServices;
             this.settingRepository = settingRepository;
 
-            pdf = new PdfSharpCore.Pdf.PdfDocument();
+            pdf = new PdfDocument();
             // Registers the code-page encodings that .NET 8 leaves out by default. It runs before
             // any receipt is created.
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
@@ -85,9 +85,9 @@ namespace BookingReceipt.Receipts.CashModule
 
             XPdfFontOptions options = new(PdfFontEncoding.Unicode);
 
-            fontHeader = new PdfSharpCore.Drawing.XFont("Arial", 20, XFontStyle.Bold, options);
-            font = new PdfSharpCore.Drawing.XFont("Arial", 12, XFontStyle.Regular, options);
-            fontNormal = new PdfSharpCore.Drawing.XFont("Arial", 14, XFontStyle.Regular, options);
+            fontHeader = new XFont("Arial", 20, XFontStyle.Bold, options);
+            font = new XFont("Arial", 12, XFontStyle.Regular, options);
+            fontNormal = new XFont("Arial", 14, XFontStyle.Regular, options);
 
             await CreatePage(offsetY, rcFirma, rcLogo, rc, belegeExtended, extended);
         }
@@ -127,7 +127,7 @@ namespace BookingReceipt.Receipts.CashModule
             DrawStrClubname(offsetY, rc);
             offsetY = DrawCardNumber(offsetY, rc);
             offsetY = DrawStrBelegNr(offsetY, rc);
-            offsetY = DrawPartnerLincenseKey(offsetY, rc);
+            offsetY = DrawPartnerLicenseKey(offsetY, rc);
             offsetY = DrawStrGueltigBis(offsetY, rc);
             offsetY = DrawStrTuer(offsetY, rc);
             // The extended layout adds the three bonus lines between the starting balance and the
@@ -282,7 +282,7 @@ namespace BookingReceipt.Receipts.CashModule
             return offsetY;
         }
 
-        private double DrawPartnerLincenseKey(double offsetY, XRect rc)
+        private double DrawPartnerLicenseKey(double offsetY, XRect rc)
         {
             offsetY += 30;
             gfx.DrawString("Partner-Nr.:", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung), offsetY);
