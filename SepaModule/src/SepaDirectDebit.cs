@@ -20,17 +20,17 @@ public class SepaDirectDebit : ISepa
 
     private  SepaGermanIBAN _aConverter;
 
-    private readonly ISettingRepository sR;
+    private readonly ISettingRepository settingRepository;
     private readonly ILoggerFacade loggerFacade;
     private readonly Address address;
 
     public SepaDirectDebit(ISettingRepository settingRepository, ILoggerFacade loggerFacade,IController appController)
     {
-        sR = settingRepository;
+        this.settingRepository = settingRepository;
         this.loggerFacade = loggerFacade;
              // The sender address is read once at construction, so a later settings change only
              // reaches new instances.
-             address =Task.Run(() => sR.GetKey<Address>("Address",appController.Address)).Result;
+             address =Task.Run(() => settingRepository.GetKey<Address>("Address",appController.Address)).Result;
     }
 
     public void Create(DomainClasses.Models.Record record)
@@ -98,7 +98,8 @@ public class SepaDirectDebit : ISepa
             }
             catch
             {
-                MessageBox.Show("Bundesbank Datendatei konnte nicht geladen werden!");
+                // Through a delegate, so WPF is loaded only when the message is shown.
+                new Action(() => MessageBox.Show("Bundesbank Datendatei konnte nicht geladen werden!"))();
                 return;
             }
 
