@@ -101,8 +101,8 @@ namespace ConnectionCenter
         public bool HasAccess() => Apdu(0xFF, 0xCA, 0, 0, 0).Length > 0;
 
         /// <summary>Text of the block; hex bytes ("41 44") on contactless "-RF" terminals.</summary>
-        public string ReadBlock(int i) =>
-            CurrentTerminal.Contains("-RF") ? BitConverter.ToString(ReadBlockBytes(i)).Replace("-", " ") : ReadText(i);
+        public string ReadBlock(int block) =>
+            CurrentTerminal.Contains("-RF") ? BitConverter.ToString(ReadBlockBytes(block)).Replace("-", " ") : ReadText(block);
 
         string ReadText(int block) => Encoding.ASCII.GetString(ReadBlockBytes(block)).TrimEnd('\0');
         void WriteText(int block, string s) => WriteBlock(block, Encoding.ASCII.GetBytes(s.PadRight(16, '\0')[..16]));
@@ -145,14 +145,14 @@ namespace ConnectionCenter
             return true;
         }
 
-        /// <summary>Writes the purse value (cents) into block i, followed by its complement.</summary>
-        public bool WriteBoerse(int i, in int werti) =>
-            WriteBlock(i, [.. BitConverter.GetBytes(werti), .. BitConverter.GetBytes(~werti), .. new byte[8]]);
+        /// <summary>Writes the purse value (cents) into the block, followed by its complement.</summary>
+        public bool WriteBoerse(int block, in int cents) =>
+            WriteBlock(block, [.. BitConverter.GetBytes(cents), .. BitConverter.GetBytes(~cents), .. new byte[8]]);
 
-        public bool WriteCategoryValidity(int parse, DateTime dateTime)
+        public bool WriteCategoryValidity(int category, DateTime dateTime)
         {
             var t = ReadText(D[0]).PadRight(16);
-            WriteText(D[0], t[..8] + parse.ToString("00") + dateTime.ToString("ddMMyy"));
+            WriteText(D[0], t[..8] + category.ToString("00") + dateTime.ToString("ddMMyy"));
             return true;
         }
 
@@ -223,11 +223,11 @@ namespace ConnectionCenter
             WriteText(D[1], time2);
         }
 
-        /// <summary>The list goes from block 8 on; p1 is its part number when it is split over cards.</summary>
-        public bool WriteBlacklist(IEnumerable<BlacklistCard> take, int p1)
+        /// <summary>The list goes from block 8 on; part is its part number when it is split over cards.</summary>
+        public bool WriteBlacklist(IEnumerable<BlacklistCard> cards, int part)
         {
-            var numbers = take.Select(c => c.CardNumber.PadLeft(8, '0')).ToList();
-            WriteText(D[3], $"{p1:00}{numbers.Count:0000}");
+            var numbers = cards.Select(c => c.CardNumber.PadLeft(8, '0')).ToList();
+            WriteText(D[3], $"{part:00}{numbers.Count:0000}");
             for (int i = 0; i < numbers.Count; i += 2)
                 WriteText(D[4 + i / 2], string.Concat(numbers.Skip(i).Take(2)));
             return true;

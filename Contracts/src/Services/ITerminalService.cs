@@ -30,7 +30,7 @@ namespace Contracts.Services
         /// </summary>
         byte[] EmptyBlockBytes { get; }
         bool IsKundenkarte(string licenseKey, string countryCode);
-        string ReadBlock(int i);
+        string ReadBlock(int block);
         bool GetCustomerIdentification(string appControllerCountryCode, string appControllerLicenseKey);
         /// <summary>
         /// Parameter order must match ReadInitKarte so values read can be written back unchanged;
@@ -58,18 +58,18 @@ namespace Contracts.Services
         /// unusable.
         /// </summary>
         bool GetCardData(out string cardNumber, out string category, out bool error, out string gueltigkeit, out int cent);
-        bool WriteCategoryValidity(int parse, System.DateTime dateTime);
+        bool WriteCategoryValidity(int category, System.DateTime dateTime);
         bool ResetSperrung(string cardNumber);
         void ResetPosition80();
         /// <summary>
         /// The value is passed with in, so the method cannot change it.
         /// </summary>
-        bool WriteBoerse(int i, in int werti);
+        bool WriteBoerse(int block, in int cents);
         bool WriteKundenkarte(string appControllerCountryCode, string appControllerLicenseKey, string cardNumber);
         /// <summary>
         /// The int parameter comes with the blacklist entries to write.
         /// </summary>
-        bool WriteBlacklist(IEnumerable<BlacklistCard> take, int p1);
+        bool WriteBlacklist(IEnumerable<BlacklistCard> cards, int part);
         void WriteOpendoorCard(string time1, string time2, string lc, string acc);
         bool WriteBlockDatenkarte(int block, byte[] bytes);
         ObservableCollection<string> Elemente();
