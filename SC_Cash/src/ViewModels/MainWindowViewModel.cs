@@ -159,7 +159,7 @@ public class MainWindowViewModel : ViewModelBase, IDisposable
 
         this.eventAggregator.GetEvent<WindowStateEvent>().Subscribe(SetWindowState);
 
-        this.eventAggregator.GetEvent<TerminalServiceLoadedEvent>().Subscribe(WindowLoadedExexute);
+        this.eventAggregator.GetEvent<TerminalServiceLoadedEvent>().Subscribe(WindowLoadedExecute);
 
         // The setter turns on NavigationIsEnabled, so navigation starts enabled.
         LoginIsChecked = true;
@@ -261,7 +261,7 @@ public class MainWindowViewModel : ViewModelBase, IDisposable
     /// current terminal name does not contain "Silicon". The reader initialisation further down
     /// runs for every terminal.
     /// </summary>
-    private async void WindowLoadedExexute()
+    private async void WindowLoadedExecute()
     {
         terminalService = appController.TerminalService;
 
