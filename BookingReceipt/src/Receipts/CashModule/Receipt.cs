@@ -30,7 +30,7 @@ namespace BookingReceipt.Receipts.CashModule
         private XGraphics gfx;
         private XFont font;
         private XFont fontNormal;
-        private Data d;
+        private Data booking;
         private XFont fontHeader;
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace BookingReceipt.Receipts.CashModule
 
         /// <summary>
         /// The returned task completes after the save and the printout, and carries any exception
-        /// from the settings reads, the save or the printer. Fields d and gfx are shared per
+        /// from the settings reads, the save or the printer. Fields booking and gfx are shared per
         /// instance, so overlapping calls on one instance would draw into each other's state.
         /// </summary>
         public async Task Create(Data data, BelegeExtended belegeExtended, bool extended = false)
@@ -75,7 +75,7 @@ namespace BookingReceipt.Receipts.CashModule
 
             // Every Draw method reads the booking from this field, so it must be set before
             // CreatePage runs.
-            d = data;
+            booking = data;
 
             double offsetY = 0;
             XRect rc, rcFirma, rcLogo;
@@ -172,12 +172,12 @@ namespace BookingReceipt.Receipts.CashModule
             // Example: card 42 saved at 14:05:09 on 3 March 2024 becomes
             // "42-2024-03-03_14-05-09.pdf". Two saves for the same card in the same second would
             // collide on this name.
-            var path = $"{belegeTarget}{d.CardNumber}-{DateTime.Now:yyyy-MM-dd_HH-mm-ss}.pdf";
+            var path = $"{belegeTarget}{booking.CardNumber}-{DateTime.Now:yyyy-MM-dd_HH-mm-ss}.pdf";
             pdf.Save(path);
 
             // The stored record keeps the booking data together with the full path of the saved
             // PDF.
-            belegeExtended.Data = d;
+            belegeExtended.Data = booking;
             belegeExtended.Beleg = path;
             await belegeExtended.SaveAsync();
 
@@ -207,29 +207,29 @@ namespace BookingReceipt.Receipts.CashModule
                   e.SetStyles(PrintStyle.Italics),
                   e.PrintLine(""),
                   e.LeftAlign(),
-                  e.PrintLine("Karten-Nr.:                 " + d.CardNumber.ToString().PadLeft(8, '0')),
-                  e.PrintLine($"Beleg-Nr.: {d.BelegNummer?.PadLeft(5, '0')} Datum: {DateTime.Now:dd.MM.yyyy HH:mm}"),
+                  e.PrintLine("Karten-Nr.:                 " + booking.CardNumber.ToString().PadLeft(8, '0')),
+                  e.PrintLine($"Beleg-Nr.: {booking.BelegNummer?.PadLeft(5, '0')} Datum: {DateTime.Now:dd.MM.yyyy HH:mm}"),
                   e.PrintLine($"Partnernummer: {appController.LicenseKey}"),
-                  e.PrintLine($"Gültig bis:                   {d.ValidTill:dd.MM.yyyy}"),
-                  e.PrintLine($"Anfangsguthaben:      {d.OldValue.GetValueOrDefault(0.00M):0.00 €}"),
-                  e.PrintLine($"Anfangsbonus:         {d.OldBonus.GetValueOrDefault(0.00M):0.00 €}"),
-                  e.PrintLine($"Gewährter Bonus:      {d.BonusAmount.GetValueOrDefault(0.00M):0.00 €}"),
-                  e.PrintLine($"Neuer Bonus:          {d.CurrentBonus.GetValueOrDefault(0.00M):0.00 €}"),
-                  e.PrintLine($"Aufbuchung:           {d.PaymentValue + d.BonusAmount.GetValueOrDefault(0.00M):0.00 €}"),
+                  e.PrintLine($"Gültig bis:                   {booking.ValidTill:dd.MM.yyyy}"),
+                  e.PrintLine($"Anfangsguthaben:      {booking.OldValue.GetValueOrDefault(0.00M):0.00 €}"),
+                  e.PrintLine($"Anfangsbonus:         {booking.OldBonus.GetValueOrDefault(0.00M):0.00 €}"),
+                  e.PrintLine($"Gewährter Bonus:      {booking.BonusAmount.GetValueOrDefault(0.00M):0.00 €}"),
+                  e.PrintLine($"Neuer Bonus:          {booking.CurrentBonus.GetValueOrDefault(0.00M):0.00 €}"),
+                  e.PrintLine($"Aufbuchung:           {booking.PaymentValue + booking.BonusAmount.GetValueOrDefault(0.00M):0.00 €}"),
                   e.PrintLine(""),
                   e.PrintLine("----------------------------------------------------------------"),
-                  e.PrintLine($"Zahlbetrag:           {d.PaymentValue.GetValueOrDefault(0.00M):0.00 €}"),
+                  e.PrintLine($"Zahlbetrag:           {booking.PaymentValue.GetValueOrDefault(0.00M):0.00 €}"),
                   e.PrintLine("----------------------------------------------------------------"),
                   e.PrintLine(""),
-                  e.PrintLine($"Endguthaben:          {d.NewCardValue.GetValueOrDefault(0.00M):0.00 €}"),
+                  e.PrintLine($"Endguthaben:          {booking.NewCardValue.GetValueOrDefault(0.00M):0.00 €}"),
                   e.PrintLine(""),
                   e.PrintLine(""),
 
                   e.SetStyles(PrintStyle.None), // Reset all styles.
                   e.LeftAlign(),
                   e.SetStyles(PrintStyle.FontB | PrintStyle.Italics),
-                  e.PrintLine("Name 1: " + d.LastName),
-                  e.PrintLine("Name 2: " + d.FirstName),
+                  e.PrintLine("Name 1: " + booking.LastName),
+                  e.PrintLine("Name 2: " + booking.FirstName),
                   e.PrintLine("Strasse / Haus-Nr.:"),
                   e.PrintLine("PLZ / Ort:"),
                   e.PrintLine("Ausweis:"),
@@ -267,7 +267,7 @@ namespace BookingReceipt.Receipts.CashModule
         {
             offsetY += 100;
             gfx.DrawString("Karten-Nr.:", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung), offsetY);
-            gfx.DrawString($"{d?.CardNumber}", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung) + secondColumn, offsetY);
+            gfx.DrawString($"{booking?.CardNumber}", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung) + secondColumn, offsetY);
             return offsetY;
         }
 
@@ -275,7 +275,7 @@ namespace BookingReceipt.Receipts.CashModule
         {
             offsetY += 30;
             gfx.DrawString("Beleg-Nr.:", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung), offsetY);
-            gfx.DrawString($"{d?.BelegNummer?.PadLeft(5, '0') ?? ""}", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung) + secondColumn, offsetY);
+            gfx.DrawString($"{booking?.BelegNummer?.PadLeft(5, '0') ?? ""}", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung) + secondColumn, offsetY);
             // Right-aligns the timestamp: its right edge sits at rc.Width + einrueckung, the same
             // edge the logo aligns to.
             gfx.DrawString($"{DateTime.Now:dd.MM.yyyy HH:mm}", fontNormal, XBrushes.Black, rc.Width + einrueckung - gfx.MeasureString($"{DateTime.Now:dd.MM.yyyy HH:mm}", fontNormal).Width, offsetY);
@@ -297,7 +297,7 @@ namespace BookingReceipt.Receipts.CashModule
             // Joins the numbers of the enabled doors, with a comma after each one, then trims the
             // final comma. Example: doors 1, 3 and 10 give "1,3,10". With no doors enabled the
             // result is an empty string.
-            var door = $"{(d.Door1 ? "1," : string.Empty)}{(d.Door2 ? "2," : string.Empty)}{(d.Door3 ? "3," : string.Empty)}{(d.Door4 ? "4," : string.Empty)}{(d.Door5 ? "5," : string.Empty)}{(d.Door6 ? "6," : string.Empty)}{(d.Door7 ? "7," : string.Empty)}{(d.Door8 ? "8," : string.Empty)}{(d.Door9 ? "9," : string.Empty)}{(d.Door10 ? "10," : string.Empty)}{(d.Door11 ? "11," : string.Empty)}{(d.Door12 ? "12," : string.Empty)}{(d.Door13 ? "13," : string.Empty)}{(d.Door14 ? "14," : string.Empty)}{(d.Door15 ? "15," : string.Empty)}{(d.Door16 ? "16," : string.Empty)}".TrimEnd(',');
+            var door = $"{(booking.Door1 ? "1," : string.Empty)}{(booking.Door2 ? "2," : string.Empty)}{(booking.Door3 ? "3," : string.Empty)}{(booking.Door4 ? "4," : string.Empty)}{(booking.Door5 ? "5," : string.Empty)}{(booking.Door6 ? "6," : string.Empty)}{(booking.Door7 ? "7," : string.Empty)}{(booking.Door8 ? "8," : string.Empty)}{(booking.Door9 ? "9," : string.Empty)}{(booking.Door10 ? "10," : string.Empty)}{(booking.Door11 ? "11," : string.Empty)}{(booking.Door12 ? "12," : string.Empty)}{(booking.Door13 ? "13," : string.Empty)}{(booking.Door14 ? "14," : string.Empty)}{(booking.Door15 ? "15," : string.Empty)}{(booking.Door16 ? "16," : string.Empty)}".TrimEnd(',');
 
             gfx.DrawString("Tür:", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung), offsetY);
             gfx.DrawString($"{door}", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung) + secondColumn, offsetY);
@@ -308,7 +308,7 @@ namespace BookingReceipt.Receipts.CashModule
         {
             offsetY += 30;
             gfx.DrawString("Gültig bis:", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung), offsetY);
-            gfx.DrawString($"{d.ValidTill:dd.MM.yyyy}", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung) + secondColumn, offsetY);
+            gfx.DrawString($"{booking.ValidTill:dd.MM.yyyy}", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung) + secondColumn, offsetY);
             return offsetY;
         }
 
@@ -339,7 +339,7 @@ namespace BookingReceipt.Receipts.CashModule
 
             // A null PaymentValue makes the whole sum null because of lifted nullable arithmetic.
             // The format then yields an empty string rather than the bonus alone.
-            var text = $"{d.PaymentValue + d.BonusAmount.GetValueOrDefault(0.00M):0.00 €}";
+            var text = $"{booking.PaymentValue + booking.BonusAmount.GetValueOrDefault(0.00M):0.00 €}";
             gfx.DrawString(text, fontNormal, XBrushes.Black, Offset(rc, text), offsetY);
             return offsetY;
         }
@@ -351,7 +351,7 @@ namespace BookingReceipt.Receipts.CashModule
 
             // A null PaymentValue leaves the amount empty. There is no 0,00 default here, unlike
             // the starting balance.
-            var text = $"{d.PaymentValue:0.00 €}";
+            var text = $"{booking.PaymentValue:0.00 €}";
             gfx.DrawString(text, fontNormal, XBrushes.Black, Offset(rc, text), offsetY);
             // The frame starts 10 points left of the labels and 17 above the baseline, and it is
             // 25 points high, so it encloses this one line.
@@ -364,7 +364,7 @@ namespace BookingReceipt.Receipts.CashModule
             offsetY += 30;
             gfx.DrawString("Anfangsguthaben:", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung), offsetY);
 
-            var text = $"{d.OldValue.GetValueOrDefault(0.00M):0.00 €}";
+            var text = $"{booking.OldValue.GetValueOrDefault(0.00M):0.00 €}";
             gfx.DrawString(text, fontNormal, XBrushes.Black, Offset(rc, text), offsetY);
             return offsetY;
         }
@@ -374,7 +374,7 @@ namespace BookingReceipt.Receipts.CashModule
             offsetY += 30;
             gfx.DrawString("Anfangsbonus:", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung), offsetY);
 
-            var text = $"{d.OldBonus.GetValueOrDefault(0.00M):0.00 €}";
+            var text = $"{booking.OldBonus.GetValueOrDefault(0.00M):0.00 €}";
             gfx.DrawString(text, fontNormal, XBrushes.Black, Offset(rc, text), offsetY);
             return offsetY;
         }
@@ -384,7 +384,7 @@ namespace BookingReceipt.Receipts.CashModule
             offsetY += 30;
             gfx.DrawString("Gewährter Bonus:", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung), offsetY);
 
-            var text = $"{d.BonusAmount.GetValueOrDefault(0.00M):0.00 €}";
+            var text = $"{booking.BonusAmount.GetValueOrDefault(0.00M):0.00 €}";
             gfx.DrawString(text, fontNormal, XBrushes.Black, Offset(rc, text), offsetY);
             return offsetY;
         }
@@ -395,7 +395,7 @@ namespace BookingReceipt.Receipts.CashModule
             gfx.DrawString("Neuer Bonus:", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung), offsetY);
             // No null default here, so a missing CurrentBonus leaves the field blank, while the
             // printed receipt shows 0,00.
-            var text = $"{d.CurrentBonus:0.00 €}";
+            var text = $"{booking.CurrentBonus:0.00 €}";
             gfx.DrawString(text, fontNormal, XBrushes.Black, Offset(rc, text), offsetY);
             return offsetY;
         }
@@ -404,7 +404,7 @@ namespace BookingReceipt.Receipts.CashModule
         {
             offsetY += 30;
             gfx.DrawString("Endguthaben:", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung), offsetY);
-            var text = $"{d.NewCardValue:0.00 €}";
+            var text = $"{booking.NewCardValue:0.00 €}";
             gfx.DrawString(text, fontNormal, XBrushes.Black, Offset(rc, text), offsetY);
             return offsetY;
         }
@@ -412,13 +412,13 @@ namespace BookingReceipt.Receipts.CashModule
         private double DrawStrName1(double offsetY, XRect rc)
         {
             offsetY += 30;
-            gfx.DrawString($"Name1: {d.LastName}", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung), offsetY);
+            gfx.DrawString($"Name1: {booking.LastName}", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung), offsetY);
             return offsetY;
         }
         private double DrawStrName2(double offsetY, XRect rc)
         {
             offsetY += 30;
-            gfx.DrawString($"Name2: {d.FirstName}", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung), offsetY);
+            gfx.DrawString($"Name2: {booking.FirstName}", fontNormal, XBrushes.Black, rc.X + Math.Abs(einrueckung), offsetY);
             return offsetY;
         }
 
