@@ -1,5 +1,6 @@
 using Contracts.Contents;
 using Contracts.Controllers;
+using Contracts.Enums;
 using Contracts.Helpers;
 using Contracts.Regions;
 using Contracts.Repositories;
@@ -76,7 +77,7 @@ namespace SettingsModule.ViewModels
         private async Task<bool> IsKontaktlos()
         {
             // Only CardType 1 counts as contactless; every other value selects contact cards.
-            return await settingRepository.GetKey<int>("CardType", 1) == 1;
+            return await settingRepository.GetKey<int>("CardType", (int)EnumCardType.Contactless) == (int)EnumCardType.Contactless;
         }
         private void ExecuteBackCommand()
         {

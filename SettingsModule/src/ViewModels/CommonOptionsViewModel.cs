@@ -251,7 +251,7 @@ namespace SettingsModule.ViewModels
             {
                 CountryCode = await settingRepository.GetKey<string>(ConfigNames.CountryCode);
                 LicenseCode = await settingRepository.GetKey<string>(ConfigNames.LicenseKey);
-                SelectedCardType = await settingRepository.GetKey<int>("CardType", 1);
+                SelectedCardType = await settingRepository.GetKey<int>("CardType", (int)EnumCardType.Contactless);
                 Offline = await settingRepository.GetKey<int>("Offline", 0);
                 ClubDgv = await settingRepository.GetKey<string>("ClubDgv");
                 Personalization = await settingRepository.GetKey<int>("Personalization", 0);
