@@ -625,7 +625,7 @@ public class MainWindowViewModel : ViewModelBase, IDisposable
 
         ISettingRepository settingRepository = containerProvider.Resolve<ISettingRepository>();
         settingRepository.SetKey("Address", appController.Address.ToDocument());
-        settingRepository.SetKey("CardType", 1);
+        settingRepository.SetKey("CardType", (int)EnumCardType.Contactless);
 
         // An empty string means no country code is stored yet. The value from the configuration is
         // then written and read back, with the configuration value as the fallback.
